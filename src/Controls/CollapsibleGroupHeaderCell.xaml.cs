@@ -20,9 +20,9 @@ public class CollapsibleGroupHeaderCell : ViewCell
             VerticalTextAlignment = TextAlignment.Center
         };
         // Binds to the cell's BindingContext, which must expose Key and StateIcon as on
-        // CollapsibleGroup.
+        // ListViewCollapsibleGroupingClass.
         keyLabel.SetBinding(Label.TextProperty,
-                            nameof(CollapsibleGroup.Key));
+                            nameof(ListViewCollapsibleGroupingClass<object, object>.Key));
 
         var stateImage = new Image
         {
@@ -34,7 +34,7 @@ public class CollapsibleGroupHeaderCell : ViewCell
             BackgroundColor = Colors.Transparent
         };
         stateImage.SetBinding(Image.SourceProperty,
-                              nameof(CollapsibleGroup.StateIcon));
+                              nameof(ListViewCollapsibleGroupingClass<object, object>.StateIcon));
 
         var separator = new BoxView
         {

@@ -1,4 +1,5 @@
 using EvdeTo.Helpers.Extensions;
+using EvdeTo.Interfaces;
 
 namespace EvdeTo.Helpers
 {

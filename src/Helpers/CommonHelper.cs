@@ -1,6 +1,5 @@
 using EvdeTo.Helpers.Extensions;
 using EvdeTo.Interfaces;
-using EvdeTo.ViewModel.Admin.Offline;
 using EvdeTo.ViewModel.Event.AttendanceCertificates;
 using Jolly.Eventleaf.Api.Models;
 using Jolly.Eventleaf.Api.Models.Guide;
@@ -172,7 +171,7 @@ namespace EvdeTo.Helpers
                 ApiCommandResult<AttendanceCertificateApiModel> result = await GuideApiClient.GetAttendanceCertificate(certificateModel.SessionId);
                 // Anything other than a Success result is treated as no certificate. Missing bytes
                 // make the download fail rather than save an empty file.
-                AttendanceCertificateApiModel certificate = result?.ResultCode == ApiCommandResultCode.Success ? result.Data : null;
+                AttendanceCertificateApiModel certificate = result?.ResultCode == ResultCodes.Success ? result.Data : null;
                 if (certificate?.FileByteArray == null) return false;
 
                 // A blank certificate name falls back to a fixed name, so the check below never

@@ -520,7 +520,7 @@ namespace EvdeTo.Helpers
                 // zone.
                 var formattedDateTime =
                     StringHelper.GetEventDateTimeString(sessionStartDateTimeInEventTimeZone, sessionEndDateTimeInEventTimeZone, UtcTimeZoneId,
-                        sessionDateOnly: false, sessionTimeOnly: false, includeTimeZone: false, longMonthFormat: false, showDateAndTimeComma: false);
+                        dateOnly: false, timeOnly: false, includeTimeZone: false, longMonthFormat: false);
 
                 // Get the time zone abbr.
                 var timeZoneAbbreviation = GetAbbreviationForTimeZone(eventTimeZoneId);

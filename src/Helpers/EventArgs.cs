@@ -14,4 +14,13 @@ namespace EvdeTo.Helpers
             Value = value;
         }
     }
+
+    /// <summary>
+    /// Title and message of an alert that a view model asks its page to show.
+    /// </summary>
+    public class AlertEventArgs : EventArgs
+    {
+        public string? Title { get; set; }
+        public string? Message { get; set; }
+    }
 }

@@ -2,9 +2,9 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Net.Http.Headers;
 using System.Text;
-using Dalladex.Eventleaf.Api.Models;
-using Dalladex.Eventleaf.Api.Models.Common.FormElements;
-using Dalladex.Eventleaf.Api.Models.Guide;
+using Jolly.Eventleaf.Api.Models;
+using Jolly.Eventleaf.Api.Models.Common.FormElements;
+using Jolly.Eventleaf.Api.Models.Guide;
 using Newtonsoft.Json;
 using EvdeTo.Helpers.Extensions;
 
@@ -22,7 +22,7 @@ namespace EvdeTo.Helpers
         /// method says otherwise, a null result means either a precondition failed before any
         /// request was made, or an exception was caught and logged.
         /// </summary>
-        private const string UriBase = "https://api.guide-service.example/guide/v1/";
+        private static readonly string UriBase = Environment.GetEnvironmentVariable("GUIDE_API_URI") ?? "https://api.guide-service.example/guide/v1/";
 
         #region Public Methods
 
@@ -935,7 +935,7 @@ namespace EvdeTo.Helpers
         /// Returns list of Conversations for the logged-in User, 
         /// and any new conversations that have occurred after the lastMessageId
         /// </summary>
-        public static async Task<ApiCommandResult<List<UserConversationSummaryModel>>?> GetConversationsForUser(int? lastMessageId)
+        public static async Task<ApiCommandResult<List<UserConversationSummaryModel>>?> GetConversationsForUser(int? lastMessageId = null)
         {
             try
             {

@@ -1,5 +1,5 @@
 using System;
-using Jolly.Fentevik.Api.Models;
+using Jolly.Eventleaf.Api.Models;
 using EvdeTo.Helpers.Extensions;
 
 namespace EvdeTo.Helpers

@@ -5,6 +5,7 @@ using EvdeTo.Helpers.Extensions;
 using EvdeTo.Interfaces;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Graphics.Platform;
+using IImage = Microsoft.Maui.Graphics.IImage;
 using Microsoft.Maui.Storage;
 
 namespace EvdeTo.Helpers

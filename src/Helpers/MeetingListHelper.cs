@@ -1,7 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Jolly.Fentevik.Api.Models;
+using Jolly.Eventleaf.Api.Models;
 using EvdeTo.Helpers.Extensions;
 using EvdeTo.ViewModel.Event.Meetings;
 

@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.Messaging;
 using EvdeTo.Helpers.Extensions;
-using EvdeTo.Messages;
 using EvdeTo.ViewModel.Event.Meetings;
 using Jolly.Eventleaf.Api.Models;
 using Jolly.Eventleaf.Api.Models.Guide;

@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.Messaging;
 using EvdeTo.Helpers.Extensions;
-using EvdeTo.Messages;
 using System.Globalization;
 using System.Text.RegularExpressions;
 

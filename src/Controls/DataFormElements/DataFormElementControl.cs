@@ -1,5 +1,5 @@
 using Microsoft.Maui.Controls;
-using Dalladex.Eventleaf.Api.Models.Common.FormElements;
+using Jolly.Eventleaf.Api.Models.Common.FormElements;
 using EvdeTo.Helpers;
 using EvdeTo.Helpers.Extensions;
 using System;

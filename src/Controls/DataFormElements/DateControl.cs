@@ -3,7 +3,7 @@ using System.Globalization;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using EvdeTo.Helpers;
-using Dalladex.Eventleaf.Api.Models.Common.FormElements;
+using Jolly.Eventleaf.Api.Models.Common.FormElements;
 using EvdeTo.Helpers.Extensions;
 
 namespace EvdeTo.Controls.DataFormElements
@@ -25,10 +25,10 @@ namespace EvdeTo.Controls.DataFormElements
                 // once the picker is built.
                 var calendarPicker = new DatePicker { Date = DateTime.Parse(FormElement.Value ?? FormElement.DefaultValue ?? DateTime.Now.ToString(CultureInfo.InvariantCulture)), TextColor = ResourceHelper.Get<Color>("FieldValueColor"), VerticalOptions = LayoutOptions.Start };
                 // The invariant "d" format gives month/day/year, for example 03/15/2025.
-                FormElement.Value = calendarPicker.Date.ToString("d", CultureInfo.InvariantCulture);
+                FormElement.Value = calendarPicker.Date?.ToString("d", CultureInfo.InvariantCulture);
                 calendarPicker.DateSelected += (_, e) =>
                 {
-                    FormElement.Value = e.NewDate.ToString("d", CultureInfo.InvariantCulture);
+                    FormElement.Value = e.NewDate?.ToString("d", CultureInfo.InvariantCulture);
                 };
                 ControlStackLayout.Children.Add(calendarPicker);
             }

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using Microsoft.Maui.Controls;
 using EvdeTo.Helpers;
-using Dalladex.Eventleaf.Api.Models.Common.FormElements;
+using Jolly.Eventleaf.Api.Models.Common.FormElements;
 using Microsoft.Maui.Graphics;
 
 namespace EvdeTo.Controls.DataFormElements
@@ -28,7 +28,7 @@ namespace EvdeTo.Controls.DataFormElements
                 VerticalOptions = LayoutOptions.Start,
                 HorizontalOptions = LayoutOptions.Start
             };
-            FormElement.Value = calendarPicker.Date.ToString("d", CultureInfo.InvariantCulture);
+            FormElement.Value = calendarPicker.Date?.ToString("d", CultureInfo.InvariantCulture);
 
             // Missing parts of the time are filled from the defaults and stored on the element, so
             // an untouched form still submits a time.
@@ -62,7 +62,7 @@ namespace EvdeTo.Controls.DataFormElements
             
             calendarPicker.DateSelected += (_, e) =>
                   {
-                      FormElement.Value = e.NewDate.ToString("d", CultureInfo.InvariantCulture);
+                      FormElement.Value = e.NewDate?.ToString("d", CultureInfo.InvariantCulture);
                   };
             // The time is stored back as a 12-hour value: a picker time of 00:xx becomes 12 AM and
             // 13:xx becomes 1 PM.
@@ -71,7 +71,7 @@ namespace EvdeTo.Controls.DataFormElements
                       if (e.PropertyName != TimePicker.TimeProperty.PropertyName)
                           return;
                       var meridiem = "AM";
-                      selectedHour = timePicker.Time.Hours;
+                      selectedHour = timePicker.Time?.Hours ?? 0;
                       if (selectedHour >= HoursPerMeridiem)
                       {
                           selectedHour -= HoursPerMeridiem;
@@ -82,7 +82,7 @@ namespace EvdeTo.Controls.DataFormElements
                       FormElement.Hour = selectedHour.ToString();
                       // Minutes are rounded down to a multiple of 5 and kept between 5 and 60. For
                       // example 37 becomes 35 and 2 becomes 5.
-                      FormElement.Minute = (Math.Min(Math.Max(timePicker.Time.Minutes / 5, 1), HoursPerMeridiem) * 5).ToString();
+                      FormElement.Minute = (Math.Min(Math.Max((timePicker.Time?.Minutes ?? 0) / 5, 1), HoursPerMeridiem) * 5).ToString();
                       FormElement.Meridiem = meridiem;
                   };
 

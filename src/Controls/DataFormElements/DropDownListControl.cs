@@ -1,6 +1,6 @@
 using Microsoft.Maui.Controls;
 using EvdeTo.Helpers;
-using Dalladex.Eventleaf.Api.Models.Common.FormElements;
+using Jolly.Eventleaf.Api.Models.Common.FormElements;
 using EvdeTo.Helpers.Extensions;
 using System;
 using Microsoft.Maui.Devices;

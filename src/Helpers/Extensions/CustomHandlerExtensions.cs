@@ -25,7 +25,7 @@ public static class CustomHandlerExtensions
                 // handler.
                 handlers.AddHandler(typeof(WebView), typeof(CustomWebViewHandler));
                 handlers.AddHandler(typeof(NoTextSwitch), typeof(NoTextSwitchHandler));
-                handlers.AddHandler(typeof(CustomRadioButton), typeof(RadioButtonHandler));
+                handlers.AddHandler(typeof(CustomRadioButton), typeof(Handlers.RadioButtonHandler));
                 handlers.AddHandler(typeof(RatingControl), typeof(RatingControlHandler));
             });
 

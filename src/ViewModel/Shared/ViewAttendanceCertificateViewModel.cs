@@ -2,7 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using EvdeTo.Helpers;
 using EvdeTo.Helpers.Extensions;
 using EvdeTo.LocalizedResources;
-using Jolly.Fentevik.Api.Models;
+using Jolly.Eventleaf.Api.Models;
 using System;
 using System.Threading.Tasks;
 
@@ -65,7 +65,7 @@ namespace EvdeTo.ViewModel.Shared
 
                 var apiResult = await GuideApiClient.GetAttendanceCertificate(_sessionId);
 
-                if (apiResult == null || apiResult.ResultCode != ApiResultCode.Success || apiResult.Data == null)
+                if (apiResult == null || apiResult.ResultCode != ResultCodes.Success || apiResult.Data == null)
                 {
                     ErrorMessage = Strings.ConnectionErrorMessage;
                     return false;

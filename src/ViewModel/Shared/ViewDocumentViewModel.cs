@@ -1,6 +1,6 @@
 using EvdeTo.Helpers;
 using EvdeTo.Helpers.Extensions;
-using Jolly.Fentevik.Api.Models.Guide;
+using Jolly.Eventleaf.Api.Models.Guide;
 using System;
 using System.Threading.Tasks;
 

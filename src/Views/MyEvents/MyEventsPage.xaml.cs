@@ -1,5 +1,5 @@
 using EvdeTo.Helpers.Extensions;
-using EvdeTo.Localization;
+using EvdeTo.LocalizedResources;
 using EvdeTo.ViewModel.MyEvents;
 using EvdeTo.Views.MyEvents.Popups;
 using EvdeTo.Views.Shared;

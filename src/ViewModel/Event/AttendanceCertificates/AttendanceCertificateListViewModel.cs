@@ -1,5 +1,5 @@
-using Dalladex.Eventleaf.Api.Models.Guide;
-using Dalladex.Eventleaf.Api.Models;
+using Jolly.Eventleaf.Api.Models.Guide;
+using Jolly.Eventleaf.Api.Models;
 using CommunityToolkit.Mvvm.ComponentModel;
 using EvdeTo.Helpers;
 using EvdeTo.Helpers.Extensions;

@@ -13,62 +13,47 @@ namespace EvdeTo.ViewModel.Event.Meetings
     public partial class MeetingViewModel : BaseViewModel
     {
         [ObservableProperty]
-        [ExcludeFromCodeCoverage]
         public partial DateTime Date { get; set; }
 
         [ObservableProperty]
-        [ExcludeFromCodeCoverage]
         public partial string? DateValidationError { get; set; }
 
         [ObservableProperty]
-        [ExcludeFromCodeCoverage]
         public partial string? Description { get; set; }
 
         [ObservableProperty]
-        [ExcludeFromCodeCoverage]
         public partial string? DescriptionValidationError { get; set; }
 
         [ObservableProperty]
-        [ExcludeFromCodeCoverage]
         public partial TimeSpan EndTime { get; set; }
 
         [ObservableProperty]
-        [ExcludeFromCodeCoverage]
         public partial string? EndTimeValidationError { get; set; }
 
         [ObservableProperty]
-        [ExcludeFromCodeCoverage]
         public partial string? Location { get; set; }
 
         [ObservableProperty]
-        [ExcludeFromCodeCoverage]
         public partial string? LocationValidationError { get; set; }
 
         [ObservableProperty]
-        [ExcludeFromCodeCoverage]
         public partial int MeetingId { get; set; }
 
         [ObservableProperty]
-        [ExcludeFromCodeCoverage]
         public partial ObservableCollection<AttendeeForMeetingViewModel> MeetingAttendees { get; set; }
         [ObservableProperty]
-        [ExcludeFromCodeCoverage]
         public partial bool ShowActionSuccessfulMessage { get; set; }
 
         [ObservableProperty]
-        [ExcludeFromCodeCoverage]
         public partial TimeSpan StartTime { get; set; }
 
         [ObservableProperty]
-        [ExcludeFromCodeCoverage]
         public partial string? StartTimeValidationError { get; set; }
 
         [ObservableProperty]
-        [ExcludeFromCodeCoverage]
         public partial string? Title { get; set; }
 
         [ObservableProperty]
-        [ExcludeFromCodeCoverage]
         public partial string? TitleValidationError { get; set; }
 
         protected MeetingViewModel()

@@ -3,11 +3,11 @@ using CommunityToolkit.Mvvm.Input;
 using EvdeTo.Helpers;
 using EvdeTo.Helpers.Extensions;
 using EvdeTo.LocalizedResources;
-using Jolly.Fentevik.Api.Models;
+using Jolly.Eventleaf.Api.Models;
 using EvdeTo.ViewModel.Event.AttendeeList;
 using EvdeTo.ViewModel.Shared;
 using System.Collections.ObjectModel;
-using Jolly.Fentevik.Api.Models.Guide;
+using Jolly.Eventleaf.Api.Models.Guide;
 
 namespace EvdeTo.ViewModel.Event.Messages;
 

@@ -1,7 +1,8 @@
 using EvdeTo.ViewModel.Shared;
 using CommunityToolkit.Mvvm.ComponentModel;
+using EvdeTo.Helpers.Extensions;
 using EvdeTo.LocalizedResources;
-using Jolly.Fentevik.Api.Models.Guide;
+using Jolly.Eventleaf.Api.Models.Guide;
 
 namespace EvdeTo.ViewModel.Event.Messages;
 

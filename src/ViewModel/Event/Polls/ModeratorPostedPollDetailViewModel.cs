@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using EvdeTo.Helpers;
-using EvdeTo.Helpers.CommonHelper;
 using EvdeTo.Helpers.Extensions;
 using EvdeTo.LocalizedResources;
 using EvdeTo.Models;
@@ -117,10 +116,7 @@ namespace EvdeTo.ViewModel.Event.Polls
                         data.PostedOn,
                         SelectedEventHelper.Instance.EventInfo.EventTimeZone,
                         SettingsHelper.Instance.LanguageId,
-                        includeDayOfTheWeek: false,
-                        includeHour: false,
-                        includeMinute: false,
-                        forceSeconds: false));
+                        dateOnly: true));
                     // PollOptions is only ever appended to and never cleared. Calling GetData
                     // again on the same instance adds a second set of choices.
                     ResponsesCountMessage = string.Format(Strings.ResponsesCount, data.ResponsesCount.ToString());

@@ -6,8 +6,8 @@ using EvdeTo.Helpers;
 using EvdeTo.Helpers.Extensions;
 using EvdeTo.Models;
 using EvdeTo.ViewModel.Shared;
-using Dalladex.Eventleaf.Api.Models;
-using Dalladex.Eventleaf.Api.Models.Guide;
+using Jolly.Eventleaf.Api.Models;
+using Jolly.Eventleaf.Api.Models.Guide;
 using Microsoft.Maui.Controls;
 
 namespace EvdeTo.ViewModel.Event.Polls;
@@ -16,45 +16,45 @@ public partial class PollDetailViewModel : BaseViewModel
 {
     public delegate void PollAnswerChoicesChangedEventHandler();
 
-    [ObservableProperty] [property: ExcludeFromCodeCoverage] private bool _dataFetchFailed;
+    [ObservableProperty] private bool _dataFetchFailed;
 
-    [ObservableProperty] [property: ExcludeFromCodeCoverage]
+    [ObservableProperty]
     private ResultCodes _dataFetchResultCode;
 
-    [ObservableProperty] [property: ExcludeFromCodeCoverage] private string _defaultValue = null!;
-    [ObservableProperty] [property: ExcludeFromCodeCoverage] private bool _hasResponded;
+    [ObservableProperty] private string _defaultValue = null!;
+    [ObservableProperty] private bool _hasResponded;
 
-    [ObservableProperty] [property: ExcludeFromCodeCoverage]
+    [ObservableProperty]
     private string? _hasRespondedMessage;
 
-    [ObservableProperty] [property: ExcludeFromCodeCoverage]
+    [ObservableProperty]
     private bool _includeOtherOption;
 
-    [ObservableProperty] [property: ExcludeFromCodeCoverage]
+    [ObservableProperty]
     private string _otherValueFromResponse = null!;
 
-    [ObservableProperty] [property: ExcludeFromCodeCoverage]
+    [ObservableProperty]
     private List<PollOptionModel> _pollOptions = [];
 
-    [ObservableProperty] [property: ExcludeFromCodeCoverage]
+    [ObservableProperty]
     private string? _question;
 
-    [ObservableProperty] [property: ExcludeFromCodeCoverage]
+    [ObservableProperty]
     private QuestionType _questionType;
 
-    [ObservableProperty] [property: ExcludeFromCodeCoverage]
+    [ObservableProperty]
     private string? _sessionTitle;
 
-    [ObservableProperty] [property: ExcludeFromCodeCoverage]
+    [ObservableProperty]
     private bool _showActionSuccessfulMessage;
 
-    [ObservableProperty] [property: ExcludeFromCodeCoverage]
+    [ObservableProperty]
     private bool _showSessionTitle;
 
-    [ObservableProperty] [property: ExcludeFromCodeCoverage]
+    [ObservableProperty]
     private bool _submitButtonEnabled;
 
-    [ObservableProperty] [property: ExcludeFromCodeCoverage]
+    [ObservableProperty]
     private string? _submitFailedMessage;
 
     public PollDetailViewModel()

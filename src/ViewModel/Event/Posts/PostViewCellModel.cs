@@ -1,6 +1,6 @@
 using System;
 
-using Dalladex.Eventleaf.Api.Models.Guide;
+using Jolly.Eventleaf.Api.Models.Guide;
 
 namespace EvdeTo.ViewModel.Event.Posts
 {

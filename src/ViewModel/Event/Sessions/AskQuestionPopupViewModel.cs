@@ -13,12 +13,10 @@ namespace EvdeTo.ViewModel.Event.Sessions
     {
         #region Properties
 
-        [ExcludeFromCodeCoverage]
         [ObservableProperty]
         [NotifyPropertyChangedFor(nameof(IsSubmitButtonEnabled))]
         public partial string Question { get; set; }
 
-        [ExcludeFromCodeCoverage]
         [ObservableProperty]
         public partial bool ShowActionSuccessfulMessage { get; set; } = false;
 

@@ -23,16 +23,13 @@ namespace EvdeTo.ViewModel.Event.Sessions
         private readonly bool _isCheckIn;
         private readonly int _sessionId;
 
-        [ExcludeFromCodeCoverage]
         [ObservableProperty]
         [NotifyPropertyChangedFor(nameof(IsSubmitButtonEnabled))]
         public partial string Code { get; set; }
 
-        [ExcludeFromCodeCoverage]
         [ObservableProperty]
         public partial bool IsCodeRequired { get; set; }
 
-        [ExcludeFromCodeCoverage]
         [ObservableProperty]
         public partial bool ShowActionSuccessfulMessage { get; set; } = false;
 

@@ -5,9 +5,8 @@ using CommunityToolkit.Mvvm.Input;
 using EvdeTo.Helpers;
 using EvdeTo.Helpers.Extensions;
 using EvdeTo.LocalizedResources;
-using EvdeTo.Translations;
 using EvdeTo.ViewModel.Shared;
-using Dalladex.Eventleaf.Api.Models.Guide;
+using Jolly.Eventleaf.Api.Models.Guide;
 using Mopups.Services;
 
 namespace EvdeTo.ViewModel.Event.Sessions;

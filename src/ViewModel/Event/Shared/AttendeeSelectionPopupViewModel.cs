@@ -3,7 +3,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using EvdeTo.Helpers;
 using EvdeTo.Helpers.Extensions;
-using EvdeTo.Resources.Strings;
+using EvdeTo.LocalizedResources;
 using EvdeTo.ViewModel.Event.AttendeeList;
 using EvdeTo.ViewModel.Shared;
 
@@ -112,7 +112,7 @@ public partial class AttendeeSelectionPopupViewModel : BaseViewModel
                 if (_unfilteredSortedAttendeeList == null)
                 {
                     _unfilteredSortedAttendeeList = new();
-                    _ = GeneralErrorApiResultHandle(SelectedEventHelper.Instance.LastFetchResultCode);
+                    GeneralErrorApiResultHandle(SelectedEventHelper.Instance.LastFetchResultCode);
                 }
 
                 //Load data instantly

@@ -10,23 +10,18 @@ namespace EvdeTo.ViewModel.Event.Shared
 {
     public partial class WindowsBarcodeScannerCameraViewModel : BaseViewModel
     {
-        [ExcludeFromCodeCoverage]
         [ObservableProperty]
         public partial string ScanTitle { get; set; }
 
-        [ExcludeFromCodeCoverage]
         [ObservableProperty]
         public partial string ScanInstructions { get; set; }
 
-        [ExcludeFromCodeCoverage]
         [ObservableProperty]
         public partial bool IsForDriverLicenseBarcode { get; set; }
 
-        [ExcludeFromCodeCoverage]
         [ObservableProperty]
         public partial bool IsScanning { get; set; }
 
-        [ExcludeFromCodeCoverage]
         [ObservableProperty]
         public partial string BarcodeScannerDeviceId { get; set; }
 

@@ -1,7 +1,7 @@
 using EvdeTo.Helpers;
 using System;
 using EvdeTo.Helpers.Extensions;
-using EvdeTo.Resources.Localizations;
+using EvdeTo.LocalizedResources;
 using EvdeTo.ViewModel.Event.Attendee;
 using EvdeTo.ViewModel.Event.AttendeeList;
 using EvdeTo.Views.Shared;

@@ -9,7 +9,6 @@ using EvdeTo.Controls;
 using EvdeTo.Converters;
 using EvdeTo.Resources;
 using EvdeTo.ViewModel.Event.Contacts;
-using LocalizedResources = EvdeTo.LocalizedResources.Strings;
 
 public partial class ContactListPage :
 global::EvdeTo.Views.Shared.BaseContentPage {
@@ -35,7 +34,7 @@ private void InitializeComponent() {
     converter2.TrueColor = (Color)FindResource("CircleButtonActiveIconTintColor");
     resources.Add("CircleButtonIconColorConverter", converter2);
 
-    this.Title = LocalizedResources.Contacts;
+    this.Title = LocalizedResources.Strings.Contacts;
     this.SetValue(VisualElement.BackgroundColorProperty, FindResource("EventPageBackgroundColor"));
     this.BindingContext = new ContactListViewModel();
 
@@ -48,7 +47,7 @@ private void InitializeComponent() {
 
     var noContactsLabel = new Label();
     Grid.SetRow(noContactsLabel, 0);
-    noContactsLabel.Text = LocalizedResources.ContactsInstructions;
+    noContactsLabel.Text = LocalizedResources.Strings.ContactsInstructions;
     noContactsLabel.SetValue(VisualElement.StyleProperty, FindResource("AccentTextStyle"));
     noContactsLabel.Margin = new OnPlatform<Thickness>
     {
@@ -143,7 +142,7 @@ private void InitializeComponent() {
     loginButton.SetBinding(Button.CommandProperty, new Binding("LogOutAndGoToLogInEmailPageCommand"));
     loginButton.SetValue(VisualElement.StyleProperty, FindResource("ButtonStyle"));
     loginButton.SetBinding(Button.TextProperty,
-        new Binding(".", converter: (IValueConverter)FindResource("StringToUpperConverter"), converterParameter: LocalizedResources.LogIn));
+        new Binding(".", converter: (IValueConverter)FindResource("StringToUpperConverter"), converterParameter: LocalizedResources.Strings.LogIn));
     loginMessageLayout.Children.Add(loginButton);
     rootGrid.Children.Add(loginMessageLayout);
 
@@ -155,7 +154,7 @@ private void InitializeComponent() {
     noContactsFoundLabel.SetBinding(VisualElement.IsVisibleProperty,
         new Binding("GroupedAllCapturedContactList.Count", converter: (IValueConverter)FindResource("IsEqualToZeroConverter")));
     noContactsFoundLabel.SetValue(VisualElement.StyleProperty, FindResource("ListWithNoResultsLabel"));
-    noContactsFoundLabel.Text = LocalizedResources.NoContactsFound;
+    noContactsFoundLabel.Text = LocalizedResources.Strings.NoContactsFound;
     noContactsFoundLayout.Children.Add(noContactsFoundLabel);
     rootGrid.Children.Add(noContactsFoundLayout);
 

@@ -1,5 +1,6 @@
 using EvdeTo.Controls;
 using EvdeTo.Models;
+using EvdeTo.LocalizedResources;
 using EvdeTo.Resources;
 using EvdeTo.Services;
 using EvdeTo.Services.Interfaces;

@@ -3,7 +3,7 @@ namespace EvdeTo.Views.Event.Exhibitors;
 using Helpers;
 using Helpers.Extensions;
 using Helpers.Location;
-using Dalladex.Eventleaf.Api.Models.Guide;
+using Jolly.Eventleaf.Api.Models.Guide;
 using Platform;
 using PopupService;
 using Resources.AppConstants;

@@ -1,6 +1,6 @@
 using EvdeTo.Helpers.Extensions;
 using EvdeTo.Helpers.MessageBox.Handler;
-using EvdeTo.Resx;
+using EvdeTo.LocalizedResources;
 using EvdeTo.ViewModel.Event.GamesAndPrizes;
 using EvdeTo.Views.Shared;
 

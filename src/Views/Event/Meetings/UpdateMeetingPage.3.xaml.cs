@@ -1,7 +1,7 @@
 using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Mvvm.Input;
 using Fentevik.Services;
-using EvdeTo.Resources.Strings;
+using EvdeTo.LocalizedResources;
 using EvdeTo.Services.Event.Meetings;
 using EvdeTo.Settings;
 using EvdeTo.ViewModel.Event;

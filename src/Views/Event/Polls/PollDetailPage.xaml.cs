@@ -1,4 +1,4 @@
-using Jolly.Fentevik.Api.Models.Guide;
+using Jolly.Eventleaf.Api.Models.Guide;
 
 using EvdeTo.Controls;
 using EvdeTo.Helpers;

@@ -1,7 +1,7 @@
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Platform;
 using Mopups.Services;
-using Dalladex.Eventleaf.Api.Models;
+using Jolly.Eventleaf.Api.Models;
 using Eventleaf.Blazor.Common.DependencyInjection;
 using Eventleaf.Blazor.Common.Utilities;
 using CommunityToolkit.Mvvm.Messaging;

@@ -1,6 +1,6 @@
 using System;
 using EvdeTo.LocalData.Services;
-using EvdeTo.Resources.Locales;
+using EvdeTo.LocalizedResources;
 using EvdeTo.Services;
 using EvdeTo.Utilities;
 using EvdeTo.ViewModel.Event.AttendeeList;

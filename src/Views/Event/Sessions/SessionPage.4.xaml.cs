@@ -1,5 +1,5 @@
 using EvdeTo.Views.Shared;
-using Jolly.Fentevik.Api.Models.Guide;
+using Jolly.Eventleaf.Api.Models.Guide;
 using Microsoft.Maui.Controls;
 
 namespace EvdeTo.Views.Event.Sessions;

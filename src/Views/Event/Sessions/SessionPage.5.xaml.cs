@@ -7,7 +7,7 @@ using EvdeTo.Api;
 using EvdeTo.Models;
 using EvdeTo.ViewModels.Event.Sessions;
 using EvdeTo.ViewModels.Event.Speakers;
-using Jolly.Fentevik.Api.Models.Guide;
+using Jolly.Eventleaf.Api.Models.Guide;
 using EvdeTo.Actions.Navigation;
 using EvdeTo.Interfaces;
 using EvdeTo.ViewModels.Event.Exhibitors;

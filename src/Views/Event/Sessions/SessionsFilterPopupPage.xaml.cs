@@ -1,4 +1,4 @@
-using EvdeTo.Resources.Localization.Strings;
+using EvdeTo.LocalizedResources;
 using EvdeTo.ViewModel.Event.Sessions;
 using Microsoft.Maui.Controls.Xaml;
 using Microsoft.Maui.Graphics;

@@ -1,7 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
 using CommunityToolkit.Maui.Converters;
 using EvdeTo.Helpers;
-using EvdeTo.Resx;
+using EvdeTo.LocalizedResources;
 using EvdeTo.ViewModel.Event.Speakers;
 using EvdeTo.Views.Shared;
 
