@@ -24,9 +24,9 @@ public static class MauiProgram
 {
     public static MauiApp CreateMauiApp()
     {
-        // Embedded app settings are read at build time, before any handler or service registration
+        // The default MAUI services are registered before any handler or service registration
         // below.
-        var builder = MauiApp.CreateBuilder(useEmbeddedAppSettings: true);
+        var builder = MauiApp.CreateBuilder(useDefaults: true);
 
         // Library hosting extensions are chained first so the custom handlers and services below
         // can rely on them.
