@@ -394,6 +394,8 @@ namespace EvdeTo.Helpers
 
 				LastEventId = Microsoft.Maui.Storage.Preferences.Get(LastEventIdKey, 0);
 
+				UserId = Microsoft.Maui.Storage.Preferences.Get(UserIdKey, 0);
+
 				LanguageId = Microsoft.Maui.Storage.Preferences.Get(LanguageIdKey, string.Empty);
 
 				// A missing token comes back as an empty string, not null.
@@ -413,7 +415,7 @@ namespace EvdeTo.Helpers
 		/// <summary>
 		/// Do this import to avoid a default barcode placeholder take over and show the default placeholder and not what is available
 		/// </summary>
-		private async Task InitializeBarcodeScanners()
+		public async Task InitializeBarcodeScanners()
 		{
 			try
 			{

@@ -7,7 +7,7 @@ namespace EvdeTo.Helpers
     /// </summary>
     public static class ViewHelper
     {
-        public static Rect GetBoundingRectangle(object element)
+        public static Rect GetBoundingRectangle(this object element)
         {
             try
             {

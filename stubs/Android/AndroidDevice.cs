@@ -52,6 +52,8 @@ public static class AndroidDevice
         Hook(typeof(Browser), "SetDefault", phone);
         Hook(typeof(Share), "SetDefault", phone);
         Hook(typeof(MediaPicker), "SetDefault", phone);
+        Hook(typeof(Clipboard), "SetDefault", phone);
+        Hook(typeof(AppInfo), "SetCurrent", phone);
         Hook(typeof(MainThread), "SetCustomImplementation", new Func<bool>(() => true), new Action<Action>(action => action()));
         DispatcherProvider.SetCurrent(new DeviceDispatcher());
     }
@@ -125,8 +127,30 @@ public static class AndroidDevice
 
     /// <summary>The phone's facts and folders, and the apps it hands work to: the browser, the mail,
     /// dialer and map apps, a file viewer, the share sheet, the camera and the gallery.</summary>
-    private sealed class Phone : IDeviceInfo, IFileSystem, ILauncher, IBrowser, IShare, IMediaPicker
+    private sealed class Phone : IDeviceInfo, IFileSystem, ILauncher, IBrowser, IShare, IMediaPicker, IClipboard, IAppInfo
     {
+        public string PackageName => "com.evdeto.app";
+        string IAppInfo.Name => "EvdeTo";
+        string IAppInfo.VersionString => typeof(AndroidDevice).Assembly.GetName().Version!.ToString(3);
+        Version IAppInfo.Version => typeof(AndroidDevice).Assembly.GetName().Version!;
+        public string BuildString => typeof(AndroidDevice).Assembly.GetName().Version!.Revision.ToString(CultureInfo.InvariantCulture);
+        public void ShowSettingsUI() => Show("settings: app info");
+        public AppTheme RequestedTheme => AppTheme.Light;
+        public AppPackagingModel PackagingModel => AppPackagingModel.Packaged;
+        public LayoutDirection RequestedLayoutDirection => LayoutDirection.LeftToRight;
+        private string? _clip;
+
+        public bool HasText => !string.IsNullOrEmpty(_clip);
+        public event EventHandler<EventArgs>? ClipboardContentChanged;
+        public Task<string?> GetTextAsync() => Task.FromResult(_clip);
+
+        public Task SetTextAsync(string? text)
+        {
+            _clip = text;
+            ClipboardContentChanged?.Invoke(this, EventArgs.Empty);
+            return Print($"clipboard: {text}", true);
+        }
+
         private static readonly string[] Schemes = ["http", "https", "mailto", "tel", "sms", "geo"];
 
         public string Model => Build.Model;

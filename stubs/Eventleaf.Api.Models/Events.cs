@@ -56,6 +56,7 @@ public class EventInfoModel
     public bool ShowEventMeetingsInApp { get; set; }
     public bool ShowEventMessagesInApp { get; set; }
     public bool SortAttendeesByFirstNameLastName { get; set; }
+    public int Rating { get; set; }
 }
 
 public class EventUnreadCountsModel

@@ -54,6 +54,7 @@ public class QuestionsForSessionModel
 public class QuestionForSessionDetailModel
 {
     public int QuestionId { get; set; }
+    public int SessionId { get; set; }
     public string? Question { get; set; }
     public string? AttendeeName { get; set; }
     public QuestionsForSessionsHelper.QuestionStatus Status { get; set; }

@@ -99,13 +99,14 @@ static class AccountHandlers
         {
             var info = As<EventInfoModel>(c.Ev);
             info.IsUserModeratorForEvent = c.Mod;
+            info.Rating = c.Rating("Event", c.Ev.EventId);
             return info;
         };
         h["SaveEventRating"] = c => { c.Me.Ratings[$"Event:{c.Ev.EventId}"] = c.Qi("Rating"); return true; };
         h["GetMyTicket"] = c =>
         {
             var r = c.Reg ?? throw new Fail(ResultCodes.NoData, "Not registered for this event.");
-            return new MyTicketModel { EventName = c.Ev.EventName, RegistrantName = c.Me.Name, ConfirmationCode = r.ConfirmationCode, Tickets = r.Tickets };
+            return new MyTicketModel { EventName = c.Ev.EventName, RegistrantName = c.Me.Name, ConfirmationCode = r.ConfirmationCode, Tickets = r.Tickets, ConfirmationCodeBarcodeImageByteArray = Barcode(r.ConfirmationCode ?? "") };
         };
         h["GetAttendee"] = c =>
         {

@@ -129,7 +129,7 @@ static class ContentHandlers
                 return true;
             };
             h[$"Save{kind}Rating"] = c => { c.Me.Ratings[$"{kind}:{c.Qi(kind + "Id")}"] = c.Qi("rating"); return true; };
-            h[$"GetNotesFor{kind}"] = c => Notes(c, kind).Where(n => n.TargetId == c.Qi(kind + "Id")).Select(n => View(kind, n)).ToList();
+            h[$"GetNotesFor{kind}"] = c => Notes(c, kind).Where(n => c.Qi(kind + "Id") == 0 || n.TargetId == c.Qi(kind + "Id")).Select(n => View(kind, n)).ToList();
             h[$"Get{kind}Note"] = c => View(kind, Ctx.Find(Notes(c, kind), n => n.Id == c.Qi(kind + "NoteId")));
             h[$"Save{kind}Note"] = c =>
             {

@@ -181,6 +181,21 @@ public class Store
         ? ("csv", Encoding.UTF8.GetBytes(string.Join("\r\n", rows.Prepend([title]).Select(r => string.Join(",", r.Select(v => $"\"{v.Replace("\"", "\"\"")}\""))))))
         : ("pdf", Pdf(rows.Select(r => string.Join("  |  ", r)).Prepend("").Prepend(title)));
 
+    /// <summary>The code as a QR barcode image (a black and white BMP).</summary>
+    public static byte[] Barcode(string code)
+    {
+        var m = new ZXing.QrCode.QRCodeWriter().encode(code, ZXing.BarcodeFormat.QR_CODE, 200, 200);
+        int w = m.Width, h = m.Height, row = (w * 3 + 3) & ~3;
+        var bmp = new byte[54 + row * h];
+        void Int(int at, int v) => BitConverter.GetBytes(v).CopyTo(bmp, at);
+        bmp[0] = (byte)'B'; bmp[1] = (byte)'M';
+        Int(2, bmp.Length); Int(10, 54); Int(14, 40); Int(18, w); Int(22, h); bmp[26] = 1; bmp[28] = 24;
+        for (var y = 0; y < h; y++)
+            for (var x = 0; x < w; x++)
+                bmp.AsSpan(54 + (h - 1 - y) * row + x * 3, 3).Fill(m[x, y] ? (byte)0 : (byte)255);
+        return bmp;
+    }
+
     public static byte[] Pdf(IEnumerable<string> lines)
     {
         var text = string.Concat(lines.Take(55).Select((l, i) =>

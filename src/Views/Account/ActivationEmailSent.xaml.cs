@@ -8,7 +8,7 @@ public partial class ActivationEmailSent : BaseContentPage
     /// Page for the activation email screen; the button opens email log-in with the address already
     /// filled in.
     /// </summary>
-    public ActivationEmailSent(string email) : base(automaticKeyboardAvoidance: false)
+    public ActivationEmailSent(string email) : base(false)
     {
         InitializeComponent();
         // The page binds to itself, so the XAML reaches GoToLogInPageCommand through this page.

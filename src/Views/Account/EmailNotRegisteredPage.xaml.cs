@@ -1,5 +1,4 @@
 using EvdeTo.Helpers.Extensions;
-using EvdeTo.ViewModels.Events;
 using EvdeTo.Views.Shared;
 
 namespace EvdeTo.Views.Account;

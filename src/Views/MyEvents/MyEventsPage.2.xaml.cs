@@ -1,6 +1,5 @@
 using EvdeTo.Controls;
 using EvdeTo.Converters;
-using EvdeTo.Loading;
 using EvdeTo.LocalizedResources;
 using EvdeTo.ViewModel.MyEvents;
 using EvdeTo.Views.Shared;
@@ -9,12 +8,6 @@ namespace EvdeTo.Views.MyEvents;
 
 public partial class MyEventsPage : BaseContentPage
 {
-    public MyEventsPage()
-    {
-        InitializeComponent();
-        BindingContext = new MyEventsViewModel();
-    }
-
     /// <summary>
     /// Returning true consumes the hardware back press, so the back button never leaves this page.
     /// </summary>
@@ -25,9 +18,6 @@ public partial class MyEventsPage : BaseContentPage
 
     protected override void OnDisappearing()
     {
-        // Clears any loading modal before the page goes, so it does not stay over the next page.
-        LoadingService.RaiseModalClearing();
-
         base.OnDisappearing();
     }
 
@@ -79,15 +69,15 @@ public partial class MyEventsPage : BaseContentPage
         var upcomingList = CreateEventList(
             new Binding("ShowUpcomingEventList"),
             "GroupedUpcomingEventList",
-            new DataTemplate(LoadUpcomingGroupHeaderTemplate),
-            new DataTemplate(LoadUpcomingEventTemplate));
+            CreateGroupHeaderTemplate(),
+            new DataTemplate(new EventListItemTemplate(this).LoadDataTemplate));
         rootGrid.Add(upcomingList, 0, 1);
 
         var pastList = CreateEventList(
             new Binding("ShowUpcomingEventList", converter: GetResource<IValueConverter>("InverseBoolConverter")),
             "GroupedPastEventList",
-            new DataTemplate(LoadPastGroupHeaderTemplate),
-            new DataTemplate(LoadPastEventTemplate));
+            CreateGroupHeaderTemplate(),
+            new DataTemplate(new EventListItemTemplate(this).LoadDataTemplate));
         rootGrid.Add(pastList, 0, 1);
 
         var tabBar = new Grid

@@ -1,7 +1,6 @@
 using EvdeTo.Helpers.Extensions;
 using EvdeTo.LocalizedResources;
 using EvdeTo.ViewModel.MyEvents;
-using EvdeTo.Views.MyEvents.Popups;
 using EvdeTo.Views.Shared;
 
 namespace EvdeTo.Views.MyEvents;

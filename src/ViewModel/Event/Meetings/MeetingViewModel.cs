@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using EvdeTo.Helpers;
 using EvdeTo.Helpers.Extensions;
 using EvdeTo.LocalizedResources;
-using EvdeTo.Service;
 using EvdeTo.ViewModel.Event.AttendeeList;
 using EvdeTo.ViewModel.Shared;
 

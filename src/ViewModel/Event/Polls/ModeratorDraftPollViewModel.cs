@@ -92,6 +92,11 @@ public partial class ModeratorDraftPollViewModel : BaseViewModel
 
     [ObservableProperty] private string _submitFailedMessage;
 
+    /// <summary>
+    /// Row template for the sample options the add-option popup lists; when null the popup shows their text.
+    /// </summary>
+    public DataTemplate? DefaultAnswerOptionsDataTemplate { get; set; }
+
     #endregion Properties
 
     #region Constructor

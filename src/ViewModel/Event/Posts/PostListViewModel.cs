@@ -47,6 +47,12 @@ public partial class PostListViewModel : BaseViewModel
 
     #region Constructor
 
+    public PostListViewModel()
+    {
+        _canUserViewPosts = SettingsHelper.Instance.IsUserSignedIn() && SelectedEventHelper.Instance.IsUserRegisteredForEvent();
+        PostList = new ObservableCollection<PostViewCellModel>();
+    }
+
     #endregion
 
     #region Properties

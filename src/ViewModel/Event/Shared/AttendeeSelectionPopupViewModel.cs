@@ -65,7 +65,7 @@ public partial class AttendeeSelectionPopupViewModel : BaseViewModel
     {
         if (!SelectedEventHelper.Instance.IsEventLoaded())
         {
-            _ = NavigationService.GoToRootPage();
+            NavigationService.GoToRootPage();
         }
     }
 

@@ -4,7 +4,6 @@ using Microsoft.Maui.Graphics;
 using EvdeTo.Helpers;
 using EvdeTo.Helpers.Extensions;
 using EvdeTo.LocalizedResources;
-using EvdeTo.Services.Data;
 using EvdeTo.ViewModel.Event.AttendanceCertificates;
 using EvdeTo.Views.Shared;
 

@@ -6,6 +6,7 @@ using FFImageLoading.Maui;
 using FFImageLoading.Transformations;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
+using ImageSourceConverter = Microsoft.Maui.Controls.ImageSourceConverter;
 
 namespace EvdeTo.Views.Event.Attendee;
 

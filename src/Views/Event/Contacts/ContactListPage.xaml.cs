@@ -7,6 +7,7 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using EvdeTo.Controls;
 using EvdeTo.Converters;
+using EvdeTo.Helpers.Extensions;
 using EvdeTo.Resources;
 using EvdeTo.ViewModel.Event.Contacts;
 
@@ -179,5 +180,97 @@ private void InitializeComponent() {
     contactListRefreshView.Content = groupedContactCollectionView;
     rootGrid.Children.Add(contactListRefreshView);
     this.Content = rootGrid;
+}
+private readonly ContactListViewModel _viewModel;
+
+public ContactListPage() : base(true)
+{
+    try
+    {
+        InitializeComponent();
+        _viewModel = (ContactListViewModel)BindingContext;
+        _viewModel.ShowErrorMessageEvent += OnShowErrorMessage;
+    }
+    catch (Exception ex)
+    {
+        ex.LogException();
+    }
+}
+
+protected override async void OnAppearing()
+{
+    try
+    {
+        base.OnAppearing();
+        // Runs on every appearance, so a contact saved or deleted on another page shows here.
+        await _viewModel.GetData();
+    }
+    catch (Exception ex)
+    {
+        ex.LogException();
+    }
+}
+
+private void OnShowSearchBarIconTapped(object sender, TappedEventArgs e)
+{
+    try
+    {
+        _viewModel.ShowSearchBar = !_viewModel.ShowSearchBar;
+    }
+    catch (Exception ex)
+    {
+        ex.LogException();
+    }
+}
+
+private static object AppResource(string key) => Application.Current.Resources[key];
+
+private sealed class GroupHeaderTemplateLoader
+{
+    internal ContactListPage root;
+
+    internal object LoadDataTemplate()
+    {
+        var label = new Label { Style = (Style)AppResource("CollectionViewGroupHeaderLabel") };
+        label.SetBinding(Label.TextProperty, nameof(ContactListItemViewModelGroup.Key));
+        return new Border { Style = (Style)AppResource("CollectionViewGroupHeaderBorder"), Content = label };
+    }
+}
+
+/// <summary>
+/// A contact row: photo, name and organisation; a tap opens the contact.
+/// </summary>
+private sealed class ContactItemTemplateLoader
+{
+    internal ContactListPage root;
+
+    internal object LoadDataTemplate()
+    {
+        var photo = new Image { Style = (Style)AppResource("AvatarPhotoImageStyle") };
+        photo.SetBinding(Image.SourceProperty, new Binding("PhotoUri", converter: (IValueConverter)AppResource("PhotoImageUriOrDefaultConverter")));
+        var name = new Label { Style = (Style)AppResource("ListItemH1TextStyle") };
+        name.SetBinding(Label.TextProperty, "FullNameString");
+        var organization = new Label { Style = (Style)AppResource("ListItemH2TextStyle") };
+        organization.SetBinding(Label.TextProperty, "Organization");
+        organization.SetBinding(VisualElement.IsVisibleProperty, new Binding("Organization", converter: (IValueConverter)AppResource("IsTextVisibleConverter")));
+        var tap = new TapGestureRecognizer();
+        tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.ContactSelectedCommand", source: root));
+        tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
+        var item = new VerticalStackLayout
+        {
+            new HorizontalStackLayout
+            {
+                Padding = new Thickness(20, 10),
+                Children =
+                {
+                    new Border { Margin = new Thickness(0, 8, 10, 0), Style = (Style)AppResource("AvatarPhotoBorderStyle"), Content = photo },
+                    new VerticalStackLayout { Spacing = 2, Children = { name, organization } },
+                },
+            },
+            new Border { Margin = new Thickness(20, 0), Style = (Style)AppResource("BorderLineStyle") },
+        };
+        item.GestureRecognizers.Add(tap);
+        return item;
+    }
 }
 }

@@ -1,11 +1,9 @@
 using System;
 using EvdeTo.Helpers;
 using EvdeTo.Helpers.Extensions;
-using EvdeTo.Helpers.General;
 using EvdeTo.ViewModel.Event.Contacts;
 using CommunityToolkit.Maui.Views;
 using EvdeTo.LocalizedResources;
-using EvdeTo.Views.Popups;
 using EvdeTo.Views.Shared;
 using Microsoft.Maui.Platform;
 

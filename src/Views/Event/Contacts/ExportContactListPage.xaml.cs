@@ -17,7 +17,9 @@ public partial class ExportContactListPage : BaseContentPage
         try
         {
             InitializeComponent();
-            BindingContext = new ExportContactListViewModel();
+            var viewModel = new ExportContactListViewModel();
+            viewModel.ShowErrorMessageEvent += OnShowErrorMessage;
+            BindingContext = viewModel;
         }
         catch (Exception ex)
         {

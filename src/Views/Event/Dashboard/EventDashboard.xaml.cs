@@ -11,7 +11,7 @@ using Models;
 using Mopups.Services;
 using ViewModel.Event.EventDashboard;
 using WelcomePage;
-using Shared;
+using Views.Shared;
 
 public partial class DashboardPage : BaseContentPage
 {
@@ -101,6 +101,11 @@ public partial class DashboardPage : BaseContentPage
 					break;
 				case MenuItem.Destinations.Sponsors:
 					NavigationService.GoToEventSponsorListPage();
+					break;
+				case MenuItem.Destinations.Polls:
+					NavigationService.GoToPollSessionSelectionPage(SelectedEventHelper.Instance.IsModeratorForEvent
+						? NavigationService.PollSessionSelectionNextPage.PostPollPage
+						: NavigationService.PollSessionSelectionNextPage.PollsPage);
 					break;
 				case MenuItem.Destinations.Photos:
 					NavigationService.GoToEventPhotosPage();

@@ -1,7 +1,6 @@
 using EvdeTo.Helpers;
 using EvdeTo.Helpers.Extensions;
 using EvdeTo.LocalizedResources;
-using EvdeTo.Utilities;
 using EvdeTo.ViewModel.Event.Exhibitors;
 using EvdeTo.Views.Shared;
 using Microsoft.Maui.Controls;

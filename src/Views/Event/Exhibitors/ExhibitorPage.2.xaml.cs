@@ -1,6 +1,7 @@
 using System;
 using EvdeTo.Controls;
 using EvdeTo.LocalizedResources;
+using EvdeTo.Resources;
 using EvdeTo.ViewModel.Event.Exhibitors;
 using EvdeTo.Views.Shared;
 using FFImageLoading.Maui;
@@ -227,6 +228,69 @@ public partial class ExhibitorPage : BaseContentPage
         grid.Children.Add(busyIndicator);
 
         Content = new ScrollView { Content = grid };
+    }
+
+    /// <summary>
+    /// One document row: its name and file name open it; the download icon (Windows) and the share
+    /// icon (phones) share the right-hand column.
+    /// </summary>
+    private object LoadDocumentTemplate()
+    {
+        var text = new VerticalStackLayout();
+        text.GestureRecognizers.Add(CreateDocumentTap(ViewDocument_OnTapped));
+        var name = new Label
+        {
+            FontSize = Resource<double>("ListItemTitleFontSize"),
+            LineBreakMode = LineBreakMode.TailTruncation,
+            TextColor = Resource<Color>("HyperlinkColor")
+        };
+        name.SetBinding(Label.TextProperty, new Binding("DocumentName"));
+        text.Children.Add(name);
+
+        var fileName = new Label
+        {
+            FontSize = Resource<double>("ListItemAccentFontSize"),
+            LineBreakMode = LineBreakMode.TailTruncation,
+            TextColor = Resource<Color>("ListItemAccentColor")
+        };
+        fileName.SetBinding(VisualElement.IsVisibleProperty,
+            new Binding("FileName", converter: Resource<IValueConverter>("IsTextVisibleConverter")));
+        fileName.SetBinding(Label.TextProperty, new Binding("FileName"));
+        text.Children.Add(fileName);
+
+        var grid = new Grid { ColumnDefinitions = { new ColumnDefinition(GridLength.Star), new ColumnDefinition(GridLength.Auto) } };
+        grid.Add(text, 0);
+        grid.Add(CreateDocumentIcon(Images.Download, DeviceInfo.Platform == DevicePlatform.WinUI, DownloadDocument_OnTapped), 1);
+        grid.Add(CreateDocumentIcon(Images.Share,
+            DeviceInfo.Platform == DevicePlatform.iOS || DeviceInfo.Platform == DevicePlatform.Android, ShareDocument_OnTapped), 1);
+        return grid;
+    }
+
+    private SvgCachedImageTinted CreateDocumentIcon(string source, bool isVisible, EventHandler<TappedEventArgs> tapped)
+    {
+        var icon = new SvgCachedImageTinted
+        {
+            HeightRequest = 20,
+            WidthRequest = 20,
+            HorizontalOptions = LayoutOptions.End,
+            VerticalOptions = LayoutOptions.Center,
+            Source = source,
+            IsVisible = isVisible,
+            TintColor = Resource<Color>("HyperlinkColor")
+        };
+        icon.GestureRecognizers.Add(CreateDocumentTap(tapped));
+        return icon;
+    }
+
+    /// <summary>
+    /// The row's document is the tap's parameter, which the page's handlers read.
+    /// </summary>
+    private static TapGestureRecognizer CreateDocumentTap(EventHandler<TappedEventArgs> tapped)
+    {
+        var tap = new TapGestureRecognizer();
+        tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+        tap.Tapped += tapped;
+        return tap;
     }
 
     private CustomImageButton CreateActionButton(string visibilityPath, string image, string colorKey,

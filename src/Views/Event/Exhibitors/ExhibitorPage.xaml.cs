@@ -2,13 +2,8 @@ namespace EvdeTo.Views.Event.Exhibitors;
 
 using Helpers;
 using Helpers.Extensions;
-using Helpers.Location;
 using Jolly.Eventleaf.Api.Models.Guide;
-using Platform;
-using PopupService;
-using Resources.AppConstants;
-using Resources.CommonConstants;
-using Shared;
+using Views.Shared;
 using ViewModel.Event.Exhibitors;
 using DevicePlatform = Microsoft.Maui.Devices.DevicePlatform;
 

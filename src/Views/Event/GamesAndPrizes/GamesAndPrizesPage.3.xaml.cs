@@ -1,11 +1,7 @@
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls;
 using CommunityToolkit.Maui.Converters;
-using EvdeTo.Models.Db.Services.Interfaces;
-using EvdeTo.Property;
 using EvdeTo.ViewModel.Event.GamesAndPrizes;
-using EvdeTo.ViewModel.Event.GamesAndPrizes.Services.Interfaces;
-using EvdeTo.ViewModel.Event.GamesAndPrizes.Services.Model;
 using TimeZoneConverter;
 using Jolly.Eventleaf.Api.Models;
 using EvdeTo.Views.Shared;
@@ -93,6 +89,7 @@ namespace EvdeTo.Views.Event.GamesAndPrizes
             surveyPoints.SetBinding(Label.TextProperty, static (GamesAndPrizesViewModel vm) => vm.PointsPerSurveyCompleted);
             AddPointsRow(pointsTable, 6, new Label { Text = "Surveys completed" }, surveyPoints);
 
+            howToPlay.Children.Add(NewHeading(LocalizedResources.Strings.HowToPlay));
             howToPlay.Children.Add(instructions);
             howToPlay.Children.Add(pointsTable);
 

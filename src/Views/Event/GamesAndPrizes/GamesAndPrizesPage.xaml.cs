@@ -1,5 +1,4 @@
 using EvdeTo.Helpers.Extensions;
-using EvdeTo.Helpers.MessageBox.Handler;
 using EvdeTo.LocalizedResources;
 using EvdeTo.ViewModel.Event.GamesAndPrizes;
 using EvdeTo.Views.Shared;

@@ -134,6 +134,7 @@ public partial class AddMeetingPage : BaseContentPage
             HorizontalOptions = LayoutOptions.Fill
         };
         attendeesLayout.SetBinding(BindableLayout.ItemsSourceProperty, "MeetingAttendees");
+        BindableLayout.SetItemTemplate(attendeesLayout, CreateAttendeeItemTemplate());
         Grid.SetRow(attendeesLayout, 2);
 
         var participantsGrid = new Grid

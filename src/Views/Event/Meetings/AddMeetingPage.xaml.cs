@@ -53,7 +53,7 @@ public partial class AddMeetingPage : BaseContentPage
         {
             // The scroll view holds a single content child, so its last child spans the whole page
             // and scrolling to its end reaches the bottom.
-            var lastElement = AddMeetingPageScrollView.Children.LastOrDefault();
+            var lastElement = AddMeetingPageScrollView.Content;
             if (lastElement != null)
             {
                 AddMeetingPageScrollView.ScrollToAsync(lastElement, ScrollToPosition.End, true);

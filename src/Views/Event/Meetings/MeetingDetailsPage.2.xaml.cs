@@ -12,7 +12,7 @@ namespace EvdeTo.Views.Event.Meetings
 {
     public partial class MeetingDetailsPage : BaseContentPage
     {
-        MeetingDetailsViewModel _viewModel;
+        MeetingDetailsPage MeetingDetails;
         public MeetingDetailsPage(MeetingDetailsViewModel viewModel)
         {
             InitializeComponent();
@@ -217,7 +217,7 @@ namespace EvdeTo.Views.Event.Meetings
             var attendeesList = new CollectionView();
             Grid.SetRow(attendeesList, 2);
             attendeesList.SetBinding(ItemsView.ItemsSourceProperty, new Binding("MeetingAttendees"));
-            attendeesList.ItemTemplate = new DataTemplate(LoadAttendeeTemplate);
+            attendeesList.ItemTemplate = new DataTemplate(new gq { root = this }.LoadDataTemplate);
 
             var participantsGrid = new Grid
             {

@@ -8,6 +8,8 @@ public partial class MeetingDetailsPage
 {
     private sealed partial class gq
     {
+        internal MeetingDetailsPage root = null!;
+
         /// <summary>
         /// Builds the visual tree for one attendee row; each call returns a fresh tree, so no view
         /// is shared between rows.

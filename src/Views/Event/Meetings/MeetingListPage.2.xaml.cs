@@ -9,14 +9,6 @@ namespace EvdeTo.Views.Event.Meetings;
 
 public partial class MeetingListPage : BaseContentPage
 {
-    public MeetingListPage()
-    {
-        InitializeComponent();
-        // Replaces the view model already set inside InitializeComponent, so the bindings end up
-        // on this second instance.
-        BindingContext = new MeetingListViewModel();
-    }
-
     private void InitializeComponent()
     {
         Title = Strings.Meetings;
@@ -68,7 +60,7 @@ public partial class MeetingListPage : BaseContentPage
             IsGrouped = true,
             SelectionMode = SelectionMode.None,
             GroupHeaderTemplate = new DataTemplate(LoadGroupHeaderTemplate),
-            ItemTemplate = new DataTemplate(LoadMeetingItemTemplate),
+            ItemTemplate = new DataTemplate(CreateMeetingListItemView),
             Footer = new VerticalStackLayout { HeightRequest = 60 }
         };
         meetingsCollectionView.SetBinding(ItemsView.ItemsSourceProperty, new Binding("SelectedMeetingList"));
@@ -229,25 +221,10 @@ public partial class MeetingListPage : BaseContentPage
         return Application.Current!.Resources[key];
     }
 
-    private void OnAddMeetingIconTapped(object? sender, TappedEventArgs e)
+    private object LoadGroupHeaderTemplate()
     {
-        // Checks CanExecute because a tap gesture on the image does not honour the command's
-        // enabled state the way a bound Command would.
-        if (BindingContext is MeetingListViewModel viewModel && viewModel.AddMeetingCommand.CanExecute(null))
-        {
-            viewModel.AddMeetingCommand.Execute(null);
-        }
-    }
-
-    /// <summary>
-    /// The greyed icon stays tappable so an unregistered user is told why adding a meeting is
-    /// unavailable instead of getting no response.
-    /// </summary>
-    private async void OnDisabledAddMeetingIconTapped(object? sender, TappedEventArgs e)
-    {
-        if (BindingContext is MeetingListViewModel viewModel)
-        {
-            await viewModel.ToastService.ShowAsync(viewModel.NotRegisteredForEventMessage);
-        }
+        var label = new Label { Style = (Style)FindStaticResource("CollectionViewGroupHeaderLabel") };
+        label.SetBinding(Label.TextProperty, "Key");
+        return new Border { Style = (Style)FindStaticResource("CollectionViewGroupHeaderBorder"), Content = label };
     }
 }

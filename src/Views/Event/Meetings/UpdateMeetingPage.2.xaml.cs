@@ -3,11 +3,6 @@ using EvdeTo.Controls;
 using EvdeTo.LocalizedResources;
 using EvdeTo.ViewModel.Event.Meetings;
 using EvdeTo.Views.Shared;
-using Mopups.Interfaces;
-using Mopups.Services;
-using static EvdeTo.Constants.Enums;
-using Mopups.Hosting;
-using EvdeTo.Views.Event.Scanner;
 
 namespace EvdeTo.Views.Event.Meetings;
 
@@ -16,43 +11,6 @@ public partial class UpdateMeetingPage : BaseContentPage
     UpdateMeetingPage UpdateMeeting;
     ScrollView UpdateMeetingPageScrollView;
     Editor EditorTextBox;
-
-    public UpdateMeetingPage()
-    {
-        InitializeComponent();
-    }
-
-    void OnDateChanged(object sender, DateChangedEventArgs e)
-    {
-        EditorTextBox.Focus();
-    }
-
-    /// <summary>
-    /// This handler is attached to PropertyChanged, so it runs on every property change of the
-    /// start picker, including binding updates, not just user picks.
-    /// </summary>
-    void OnStartTimeChanged(object sender, EventArgs e)
-    {
-        EditorTextBox.Focus();
-    }
-
-    async void OnCancelMeetingTapped(object sender, TappedEventArgs e)
-    {
-        IPopupNavigation popupService = MopupService.Instance;
-        popupService.PushAsync(new CancelMeetingModal(BindingContext as UpdateMeetingViewModel));
-    }
-
-    async void OnAddParticipantIconTapped(object sender, TappedEventArgs e)
-    {
-        IPopupNavigation popupService = MopupService.Instance;
-        await popupService.PushAsync(new MeetingAttendeesForEventModal(BindingContext as UpdateMeetingViewModel));
-    }
-
-    async void OnAttendeeTypeTapped(object sender, TappedEventArgs e)
-    {
-        IPopupNavigation popupService = MopupService.Instance;
-        popupService.PushAsync(new AddAttendingVIAModal(BindingContext as UpdateMeetingViewModel, e.Parameter as AttendeeForMeetingViewModel));
-    }
 
     /// <summary>
     /// Builds the whole page in code. The Resources dictionary is assigned first because later
@@ -186,7 +144,7 @@ public partial class UpdateMeetingPage : BaseContentPage
 
         var attendeesLayout = new VerticalStackLayout { HorizontalOptions = LayoutOptions.Fill };
         attendeesLayout.SetBinding(BindableLayout.ItemsSourceProperty, "MeetingAttendees");
-        BindableLayout.SetItemTemplate(attendeesLayout, new DataTemplate(LoadAttendeeTemplate));
+        BindableLayout.SetItemTemplate(attendeesLayout, CreateAttendeeItemTemplate());
 
         var participantsSection = new Grid
         {

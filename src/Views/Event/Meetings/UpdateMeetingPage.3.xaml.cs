@@ -1,27 +1,17 @@
 using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Mvvm.Input;
-using Fentevik.Services;
 using EvdeTo.LocalizedResources;
-using EvdeTo.Services.Event.Meetings;
-using EvdeTo.Settings;
 using EvdeTo.ViewModel.Event;
 using EvdeTo.ViewModel.Event.Meetings;
 using EvdeTo.Views.Event.Contacts;
-using EvdeTo.Views.Popup;
 using EvdeTo.Views.Shared;
 using FFImageLoading.Maui;
 using FFImageLoading.Transformations;
-using Jolly.Fentevik.Api.Models;
 
 namespace EvdeTo.Views.Event.Meetings;
 
 public partial class UpdateMeetingPage : BaseContentPage
 {
-	public UpdateMeetingPage()
-	{
-        InitializeComponent();
-	}
-
 	private object FindTemplateResource(string key)
 	{
 		if (Resources.TryGetValue(key, out var value))

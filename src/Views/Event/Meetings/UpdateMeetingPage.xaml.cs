@@ -1,7 +1,6 @@
 using EvdeTo.Helpers;
 using EvdeTo.Helpers.Extensions;
 using EvdeTo.LocalizedResources;
-using EvdeTo.Models.Event.Attendees;
 using EvdeTo.ViewModel.Event.AttendeeList;
 using EvdeTo.ViewModel.Event.Meetings;
 using EvdeTo.Views.Event.Shared;
@@ -18,7 +17,7 @@ public partial class UpdateMeetingPage : BaseContentPage
     /// </summary>
     private readonly UpdateMeetingViewModel _viewModel;
 
-    public UpdateMeetingPage() : base(hasActionBar:true)
+    public UpdateMeetingPage() : base(true)
     {
         try
         {
@@ -73,7 +72,7 @@ public partial class UpdateMeetingPage : BaseContentPage
         try
         {
             var lastChild = UpdateMeetingPageScrollView
-                .Children.LastOrDefault(); //get last child
+                .Content; //get last child
             // An empty scroll view has nothing to scroll to, so the call is skipped.
             if (lastChild is not null) //Make sure we have a last child
                 UpdateMeetingPageScrollView.ScrollToAsync(lastChild, ScrollToPosition.End, true);

@@ -1,7 +1,6 @@
 using System.Linq;
 using EvdeTo.Controls;
 using EvdeTo.Helpers;
-using EvdeTo.Helpers.AlertHelpers;
 using EvdeTo.Helpers.Extensions;
 using EvdeTo.Resources;
 using EvdeTo.ViewModel.Event.Messages;

@@ -20,7 +20,7 @@ public partial class MoreInfoPage : BaseContentPage {
         }
         catch (Exception ex) {
             // Failure leaves the page blank rather than crashing navigation.
-            _ = ex.LogException();
+            ex.LogException();
         }
     }
 

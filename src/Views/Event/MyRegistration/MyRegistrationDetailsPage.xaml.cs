@@ -24,6 +24,7 @@ public partial class MyRegistrationDetailsPage : BaseContentPage
             _viewModel.ShowErrorMessageEvent += OnShowErrorMessage;
             _viewModel.MyRegistrationDetailsChangedEvent += AddTicketsToStackLayout;
             BindingContext = _viewModel;
+            _ = _viewModel.GetData();
         }
         catch (Exception ex)
         {

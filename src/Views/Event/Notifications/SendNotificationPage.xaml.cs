@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using EvdeTo.Controls;
-using EvdeTo.Data;
 using EvdeTo.Helpers;
 using EvdeTo.Helpers.Extensions;
-using EvdeTo.Helpers.Models.Navigation;
-using EvdeTo.Helpers.Models.Network.Services;
 using EvdeTo.LocalizedResources;
 using EvdeTo.ViewModel.Event.Notifications;
 using EvdeTo.Views.Shared;

@@ -7,8 +7,6 @@ using Microsoft.Maui.Controls;
 
 using EvdeTo.Helpers;
 using EvdeTo.Helpers.Extensions;
-using EvdeTo.ViewModels.Shared;
-using EvdeTo.Views.People;
 
 using EvdeTo.Views.Shared;
 

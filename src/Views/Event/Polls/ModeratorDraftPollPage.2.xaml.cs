@@ -167,7 +167,7 @@ public partial class ModeratorDraftPollPage : BaseContentPage
         };
         answerOptionsList.SetBinding(BindableLayout.ItemsSourceProperty, new Binding(nameof(ModeratorDraftPollViewModel.AnswerOptions)));
         answerOptionsList.SetBinding(IsVisibleProperty, new Binding(nameof(ModeratorDraftPollViewModel.AnswerOptions), converter: (IValueConverter)FindResource("EmptyListVisibilityConverter")));
-        BindableLayout.SetItemTemplate(answerOptionsList, new DataTemplate(CreateAnswerOptionTemplate));
+        BindableLayout.SetItemTemplate(answerOptionsList, new DataTemplate(new fj { root = this }.LoadDataTemplate));
         answerOptionsSection.Children.Add(answerOptionsList);
 
         var addOptionBorder = new Border
@@ -329,13 +329,13 @@ public partial class ModeratorDraftPollPage : BaseContentPage
                 // view model is missing.
                 if (tmpVm != null && tmpVm.AnswerOptions?.Contains(result.Text)==false)
                 {
-                    tmpVm.AnswerOptions.Add(result.Text);
+                    tmpVm.AddOption(result.Text);
                 }
                 foreach (var item in result.DefaultAnswerOptionSelected??[])
                 {
                     if (tmpVm != null && tmpVm.AnswerOptions?.Contains(item.Answer)==false)
                     {
-                        tmpVm.AnswerOptions.Add(item.Answer);
+                        tmpVm.AddOption(item.Answer);
                     }
                 }
             }
@@ -347,82 +347,5 @@ public partial class ModeratorDraftPollPage : BaseContentPage
             }
 
         }
-    }
-
-    private async void PostPoll_Tapped(object sender, TappedEventArgs e)
-    {
-        if(BindingContext is not ModeratorDraftPollViewModel vm)
-        {
-            return;
-        }
-        // Post starts from a fresh AnswerValues list so that repeated posts never accumulate
-        // entries from earlier taps.
-        vm.AnswerValues = new();
-        // For the "other" question type the answer values come from DefaultAnswerOptions; for
-        // every other type, including no selection, they come from AnswerOptions.
-        if (vm.SelectedQuestionType?.Id != "other")
-        {
-            foreach (var item in vm.AnswerOptions??[])
-            {
-                vm.AnswerValues.Add(new AnswerValues(item, 0, 0));
-            }
-        }
-        else
-        {
-            foreach (var item in vm.DefaultAnswerOptions??[])
-            {
-                vm.AnswerValues.Add(new AnswerValues(item, 0, 0));
-            }
-        }
-        var tmpRet = (await vm.SubmitAsync());
-
-    }
-
-    private async void DeletePoll_Tapped(object sender, TappedEventArgs e)
-    {
-        // Deletion proceeds only after the user confirms the alert.
-        var result = await ShowAlert(EvdeTo.LocalizedResources.Strings.DeletePollConfirmation, EvdeTo.LocalizedResources.Strings.DeletePollPublicMessage, EvdeTo.LocalizedResources.Strings.Cancel, EvdeTo.LocalizedResources.Strings.Delete);
-        if (!result)
-        { 
-            return;
-        }
-        
-
-        // Deletion uses the binding context as a PollViewModel and returns silently when it is not
-        // one.
-        var vm = BindingContext as PollViewModel;
-        if(vm==null)
-        {
-            return;
-        }
-
-        var tmpRet = await vm.OnDeletePoll();
-       
-    }
-
-    private async void SaveButton_OnClicked(object sender, EventArgs e)
-    {
-       
-        if(BindingContext is not ModeratorDraftPollViewModel vm)
-        {
-            return;
-        }
-        // Unlike posting, saving appends to the existing AnswerValues list without resetting it
-        // first.
-        if(vm.SelectedQuestionType?.Id != "other")
-        {
-            foreach (var item in vm.AnswerOptions ?? [])
-            {
-                vm.AnswerValues.Add(new AnswerValues(item, 0, 0));
-            }
-        }
-        else
-        {
-            foreach (var item in vm.DefaultAnswerOptions ?? [])
-            {
-               vm.AnswerValues.Add(new AnswerValues(item, 0, 0));
-            }
-        }
-        var tmpRet = (await vm.SubmitAsync());
     }
 }

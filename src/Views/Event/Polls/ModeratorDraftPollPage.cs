@@ -8,6 +8,8 @@ public partial class ModeratorDraftPollPage : global::EvdeTo.Views.Shared.BaseCo
 {
     private sealed partial class fj
     {
+        internal ModeratorDraftPollPage root = null!;
+
         internal object LoadDataTemplate()
         {
             // The star column absorbs leftover width, so long text wraps while both icons keep

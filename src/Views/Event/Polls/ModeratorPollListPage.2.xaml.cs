@@ -66,7 +66,7 @@ public partial class ModeratorPollListPage : BaseContentPage
 		pollListView.SetBinding(ListView.RefreshCommandProperty, new Binding("RefreshCommand"));
 		pollListView.SelectionMode = ListViewSelectionMode.None;
 		pollListView.SeparatorVisibility = SeparatorVisibility.None;
-		pollListView.ItemTemplate = new DataTemplate(LoadPollTemplate);
+		pollListView.ItemTemplate = CreatePollItemTemplate();
 		pollScrollView.Content = pollListView;
 		rootGrid.Children.Add(pollScrollView);
 

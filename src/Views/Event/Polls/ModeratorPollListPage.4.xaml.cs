@@ -6,7 +6,7 @@ using Microsoft.Maui.Graphics;
 
 namespace EvdeTo.Views.Event.Polls;
 [XamlFilePath("Views\\Event\\Polls\\ModeratorPollListPage.xaml")]
-public partial class ModeratorPollListPage : Shared.BaseContentPage
+public partial class ModeratorPollListPage : Views.Shared.BaseContentPage
 {
     /// <summary>
     /// Builds one poll row: question and status on the left, a post button on the right, then a
@@ -68,7 +68,7 @@ public partial class ModeratorPollListPage : Shared.BaseContentPage
             var postButton = new Button();
             Grid.SetColumn(postButton, 1);
             postButton.BackgroundColor = (Color)GetStaticResource("HyperlinkColor");
-            postButton.Clicked += OnPostPollTapped;
+            postButton.Clicked += AddNewPollDraftButton_Clicked;
             postButton.SetBinding(Button.CommandParameterProperty, new Binding("."));
             // InverseBoolConverter shows the button only while IsPosted is false.
             postButton.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsPosted", converter: (IValueConverter)GetStaticResource("InverseBoolConverter")));

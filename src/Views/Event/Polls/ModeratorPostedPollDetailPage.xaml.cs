@@ -4,7 +4,7 @@ using Jolly.Eventleaf.Api.Models.Guide;
 
 namespace EvdeTo.Views.Event.Polls;
 
-public partial class ModeratorPostedPollDetailPage : Shared.BaseContentPage
+public partial class ModeratorPostedPollDetailPage : Views.Shared.BaseContentPage
 {
     /// <summary>
     /// Created in the constructor and replaces the view model built by the XAML BindingContext

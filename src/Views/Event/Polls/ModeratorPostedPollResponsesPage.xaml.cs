@@ -28,7 +28,7 @@ public partial class ModeratorPostedPollResponsesPage : BaseContentPage
         }
         catch (Exception ex)
         {
-            _ = ex.LogException();
+            ex.LogException();
         }
     }
 
@@ -50,7 +50,7 @@ public partial class ModeratorPostedPollResponsesPage : BaseContentPage
         }
         catch (Exception ex)
         {
-            _ = ex.LogException();
+            ex.LogException();
         }
     }
 
@@ -73,7 +73,7 @@ public partial class ModeratorPostedPollResponsesPage : BaseContentPage
         }
         catch (Exception ex)
         {
-            _ = ex.LogException();
+            ex.LogException();
         }
     }
 
@@ -93,7 +93,7 @@ public partial class ModeratorPostedPollResponsesPage : BaseContentPage
         }
         catch (Exception ex)
         {
-            _ = ex.LogException();
+            ex.LogException();
         }
     }
 }

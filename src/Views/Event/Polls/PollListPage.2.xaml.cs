@@ -2,7 +2,6 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using EvdeTo.Handlers;
 using EvdeTo.Resources;
-using EvdeTo.Services;
 using EvdeTo.ViewModel.Event.Polls;
 using EvdeTo.Views.Shared;
 using EvdeTo.LocalizedResources;
@@ -53,7 +52,7 @@ public partial class PollListPage : BaseContentPage
 			RemainingItemsThreshold = 5,
 			ItemsUpdatingScrollMode = ItemsUpdatingScrollMode.KeepScrollOffset,
 			SelectionMode = SelectionMode.None,
-			ItemTemplate = new DataTemplate(CreatePollItemView)
+			ItemTemplate = CreatePollItemTemplate()
 		};
 		pollList.SetBinding(ItemsView.ItemsSourceProperty, new Binding("SelectedPollList"));
 		pollList.SetBinding(ItemsView.RemainingItemsThresholdReachedCommandProperty, new Binding("LoadMoreCommand"));

@@ -1,7 +1,5 @@
-using EvdeTo.Constants;
 using EvdeTo.Helpers;
 using EvdeTo.Helpers.Extensions;
-using EvdeTo.Services;
 using EvdeTo.ViewModel.Event.Polls;
 using EvdeTo.Views.Shared;
 

@@ -3,7 +3,7 @@ using EvdeTo.Helpers.Extensions;
 using EvdeTo.ViewModel.Event.Polls;
 using EvdeTo.Views.Shared;
 using Microsoft.Maui.Controls;
-using NavigationService;
+using static EvdeTo.NavigationService;
 using EvdeTo.Helpers;
 using EvdeTo.LocalizedResources;
 using EvdeTo.ViewModel.Event.Sessions;
@@ -19,7 +19,7 @@ public partial class PollSessionSelectionPage : BaseContentPage
     /// Shows the polls for a chosen session; nextPage is handed to the view model, which decides
     /// where a tapped session leads.
     /// </summary>
-    public PollSessionSelectionPage(PollSessionSelectionNextPage nextPage) : base(showActivityIndicatorBinding: true)
+    public PollSessionSelectionPage(PollSessionSelectionNextPage nextPage) : base(true)
     {
         try
         {

@@ -9,10 +9,12 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Layouts;
-using Shared;
+using EvdeTo.Views.Shared;
 
 public partial class Profile : BaseContentPage
 {
+    private Border? SavedIndicator;
+
     /// <summary>
     /// Builds the whole page in code instead of XAML. Order in the root grid sets z-order: the form
     /// is at the bottom, then the busy overlay, the success indicator, and the Saved badge on top

@@ -12,11 +12,6 @@ namespace EvdeTo.Views.Event.Questions;
 
 public partial class ModerateQuestionsPage : BaseContentPage
 {
-    public ModerateQuestionsPage()
-    {
-        InitializeComponent();
-    }
-
     /// <summary>
     /// The list and the no-results message share row 2; the count converters keep only one of them
     /// visible.
@@ -109,7 +104,7 @@ public partial class ModerateQuestionsPage : BaseContentPage
             IsPullToRefreshEnabled = true,
             SelectionMode = ListViewSelectionMode.None,
             SeparatorVisibility = SeparatorVisibility.Default,
-            ItemTemplate = new DataTemplate(LoadQuestionItemTemplate)
+            ItemTemplate = new DataTemplate(LoadDataTemplate)
         };
         Grid.SetRow(questionsList, 2);
         questionsList.SetBinding(ListView.IsRefreshingProperty, "IsRefreshing");

@@ -39,9 +39,9 @@ public partial class ModerateQuestionsPage : BaseContentPage
         // exactly one of the two is ever visible.
         refreshButton.SetBinding(
             VisualElement.IsVisibleProperty,
-            $"{nameof(ModerateQuestionsViewModel.FilteredQuestionsList)}.Count",
+            new Binding($"{nameof(ModerateQuestionsViewModel.FilteredQuestionsList)}.Count",
             converter: new IsEqualConverter(),
-            converterParameter: 0);
+            converterParameter: 0));
 
         var busyIndicator = new ActivityIndicator();
         busyIndicator.SetBinding(ActivityIndicator.IsRunningProperty, nameof(ModerateQuestionsViewModel.IsBusy));

@@ -27,13 +27,13 @@ public partial class ModerateQuestionsPage : BaseContentPage
     /// <summary>
     /// Exists so XAML tooling or Shell can construct the page; it has no view model or bound data.
     /// </summary>
-    public ModerateQuestionsPage() : base(useCollectionView: false)
+    public ModerateQuestionsPage()
     {
         InitializeComponent();
     }
 
 
-    public ModerateQuestionsPage(int sessionId, bool isSpeaker = false) : base(useCollectionView: true)
+    public ModerateQuestionsPage(int sessionId, bool isSpeaker = false) : base(true)
     {
         try
         {

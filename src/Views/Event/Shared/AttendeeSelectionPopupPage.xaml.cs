@@ -1,8 +1,6 @@
 using EvdeTo.Controls;
 using EvdeTo.Helpers;
-using EvdeTo.Helpers.Events;
 using EvdeTo.Helpers.Extensions;
-using EvdeTo.Helpers.Services.PopupNavigation;
 using EvdeTo.ViewModel.Event.AttendeeList;
 using EvdeTo.ViewModel.Event.Shared;
 using Microsoft.Maui.Controls.Shapes;

@@ -56,14 +56,15 @@ public partial class BarcodeScannerPage : BaseContentPage
                 }
 
                 _barcodeScanned = true;
-                // The camera is stopped before the callback and pop so no further frames are
+                // The camera is stopped before the pop and callback so no further frames are
                 // scanned while the page closes.
                 CameraBarcodeScanner.CameraEnabled = false;
 
-                // When several codes are seen in one frame, only the first is passed on.
+                // When several codes are seen in one frame, only the first is passed on. The page
+                // is popped first, so the caller acts once this page is off the stack.
                 var result = e.BarcodeResults.FirstOrDefault();
-                _barcodesDetectedCallback.Invoke(result);
                 await NavigationService.PopNavigationStack();
+                _barcodesDetectedCallback.Invoke(result);
             }
             catch (Exception ex)
             {

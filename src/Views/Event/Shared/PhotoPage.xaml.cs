@@ -1,8 +1,6 @@
 using CommunityToolkit.Maui.Extensions;
 using EvdeTo.Helpers;
 using EvdeTo.Helpers.Extensions;
-using EvdeTo.Helpers.UserControlModal;
-using EvdeTo.Services;
 using EvdeTo.ViewModel.Shared;
 using EvdeTo.Views.Shared;
 

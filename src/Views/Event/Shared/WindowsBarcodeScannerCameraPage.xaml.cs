@@ -13,7 +13,7 @@ public partial class WindowsBarcodeScannerCameraPage : BaseContentPage
 	private readonly WindowsBarcodeScannerCameraViewModel _viewModel;
 
 	public WindowsBarcodeScannerCameraPage(string deviceId,
-		Action<BarcodeResult> barcodesDetectedCallback, Action backCallback = null) : base(isNavigatedTo: false)
+		Action<BarcodeResult> barcodesDetectedCallback, Action backCallback = null) : base(false)
 	{
 		this._barcodesDetectedCallback = barcodesDetectedCallback;
 		this._backCallback = backCallback;
@@ -62,7 +62,7 @@ public partial class WindowsBarcodeScannerCameraPage : BaseContentPage
 			// itself.
 			this.Dispatcher.DispatchAsync(async () =>
 			{
-				await this.NavigationService.PopNavigationStack();
+				await NavigationService.PopNavigationStack();
 				this._backCallback?.Invoke();
 			});
 			return true;

@@ -1,25 +1,16 @@
 using EvdeTo.Controls;
 using EvdeTo.Converters;
 using EvdeTo.Helpers;
-using EvdeTo.Models.CachedModel.Event.Speakers;
-using EvdeTo.Services.Interfaces.Speakers;
-using EvdeTo.Services.Interfaces.UI;
 using EvdeTo.ViewModel.Event.Speakers;
 using EvdeTo.Views.Shared;
-using EvdeTo.Views.Shared.Popups;
 using Images = EvdeTo.Resources.Images;
 using LocalizedResources = EvdeTo.LocalizedResources;
 
 namespace EvdeTo.Views.Event.Speakers;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
-public partial class SpeakerListPage : BaseContentPage, IPlanitPage
+public partial class SpeakerListPage : BaseContentPage
 {
-    public SpeakerListPage()
-    {
-        InitializeComponent();
-    }
-
     private void InitializeComponent()
     {
         var circleButtonBackgroundColorConverter = new BoolToColorConverter
@@ -139,7 +130,7 @@ public partial class SpeakerListPage : BaseContentPage, IPlanitPage
             RemainingItemsThreshold = 5,
             ItemsUpdatingScrollMode = ItemsUpdatingScrollMode.KeepScrollOffset,
             SelectionMode = SelectionMode.None,
-            ItemTemplate = new DataTemplate(LoadSpeakerItemTemplate)
+            ItemTemplate = CreateSpeakerItemTemplate()
         };
         speakerCollectionView.SetBinding(ItemsView.ItemsSourceProperty, new Binding("FilteredSpeakerList"));
         speakerCollectionView.SetBinding(ItemsView.RemainingItemsThresholdReachedCommandProperty, new Binding("LoadMoreCommand"));
@@ -164,31 +155,4 @@ public partial class SpeakerListPage : BaseContentPage, IPlanitPage
 
         return default;
     }
-
-    #region IPlanitPage implementation
-
-    /// <summary>
-    /// Refreshes the speaker list every time the page opens; does nothing if the binding context
-    /// isn't a SpeakerListViewModel.
-    /// </summary>
-    void IPlanitPage.OnOpen()
-    {
-        if (BindingContext is not SpeakerListViewModel viewModel)
-        {
-            return;
-        }
-
-        // Not awaited, so OnOpen returns before the refresh completes.
-        viewModel.RefreshCommand.ExecuteAsync(null);
-    }
-
-    /// <summary>
-    /// Always allows the page to close.
-    /// </summary>
-    Task<bool> IPlanitPage.OnCloseAsync()
-    {
-        return Task.FromResult(true);
-    }
-
-    #endregion
 }

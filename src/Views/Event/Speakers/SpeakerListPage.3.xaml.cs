@@ -1,19 +1,9 @@
-using CommunityToolkit.Mvvm.DependencyInjection;
 using EvdeTo.ViewModel.Event.Speakers;
 using EvdeTo.Views.Shared;
 
-using Microsoft.Maui.Controls.Xaml;
-
 namespace EvdeTo.Views.Event.Speakers;
 
-[XamlFilePath("Views\\Event\\Speakers\\SpeakerListPage.xaml")]
 public partial class SpeakerListPage : BaseContentPage {
-	public SpeakerListPage() {
-		InitializeComponent();
-		// If the service is not registered, BindingContext is not the view model and back presses
-		// do nothing.
-		BindingContext = Ioc.Default.GetService<SpeakerListViewModel>();
-	}
 	/// <summary>
 	/// Each press undoes one state: search bar first, then favourites filter.
 	/// </summary>
@@ -27,12 +17,12 @@ public partial class SpeakerListPage : BaseContentPage {
 			if (con1.IsFavoriteFilterApplied) {
 				con1.IsFavoriteFilterApplied = false;
 			} else {
-                base.OnBackButtonPressed();
+                return base.OnBackButtonPressed();
 			}
 		}
-		// Returning true marks the press as handled, so only base.OnBackButtonPressed() can
-		// navigate back; a press that closes the search bar or clears the favourites filter stays
-		// on this page.
+		// Returning true marks the press as handled: a press that closes the search bar or clears
+		// the favourites filter stays on this page; any other press takes the base result above,
+		// which lets the navigation go back.
 		return true;
     }
 }

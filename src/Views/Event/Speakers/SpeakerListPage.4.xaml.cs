@@ -6,12 +6,9 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Platform;
 using EvdeTo.Controls;
-using EvdeTo.Services;
 using EvdeTo.Views.Event;
 using EvdeTo.Views.Event.Speakers;
-using EvdeTo.Views.Features;
 using EvdeTo.Views.Shared;
-using static EvdeTo.Attributes.TryCatchAction;
 using FFImageLoading.Maui;
 using FFImageLoading.Transformations;
 

@@ -10,6 +10,8 @@ public partial class SpeakerPage : BaseContentPage
 {
 		private sealed partial class db
 		{
+			internal SpeakerPage root = null!;
+
 			/// <summary>
 			/// Builds one row of the speaker's session list; called once per row, so each row gets
 			/// its own tap handler and labels.

@@ -8,6 +8,8 @@ public partial class SurveyListPage : global::EvdeTo.Views.Shared.BaseContentPag
 {
 	private sealed partial class cx
 	{
+		internal SurveyListPage root = null!;
+
 		internal object LoadDataTemplate()
 		{
 			var layout = new VerticalStackLayout
