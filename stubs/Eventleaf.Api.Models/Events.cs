@@ -49,6 +49,7 @@ public class EventInfoModel
     public bool AreGamesEnabled { get; set; }
     public bool AllowAttendeesToRateSpeakers { get; set; }
     public bool AllowAttendeesToRateExhibitors { get; set; }
+    public bool AllowAttendeesToRateSessions { get; set; }
     public bool HideRestrictedSessions { get; set; }
     public bool IsDeclineMeetingDisabled { get; set; }
     public bool IsUserModeratorForEvent { get; set; }

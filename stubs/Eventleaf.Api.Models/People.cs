@@ -46,6 +46,7 @@ public class EventSpeakerSummaryModel
     public string? Name { get; set; }
     public string? Title { get; set; }
     public string? Organization { get; set; }
+    public string? Email { get; set; }
     public string? PhotoUri { get; set; }
     public bool IsFavorite { get; set; }
     public bool IsVisible { get; set; }

@@ -31,6 +31,8 @@ public class EventSessionDetailModel : EventSessionSummaryModel
     public List<EventSpeakerSummaryModel> Speakers { get; set; } = [];
     public List<EventSponsorSummaryModel> Sponsors { get; set; } = [];
     public List<DocumentModel> Documents { get; set; } = [];
+    public List<EventAttendeeListItemModel> Attendees { get; set; } = [];
+    public bool HasFeedbackForm { get; set; }
 }
 
 public class SessionTagModel

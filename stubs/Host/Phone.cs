@@ -22,7 +22,7 @@ namespace Host;
 public sealed partial class Phone
 {
     readonly MainThread _main = new();
-    readonly List<(string Text, Func<string, bool> Answer)> _dialogs = [];
+    readonly List<(string Text, Func<string, bool> Answer, Action Cancel)> _dialogs = [];
     IMauiContext _context = null!;
     int _requests;
     long _lastRequest;
@@ -37,6 +37,9 @@ public sealed partial class Phone
     });
 
     public Window Window { get; private set; } = null!;
+
+    /// <summary>The open alert, action sheet or prompt as shown, if any.</summary>
+    public string? Dialog => _dialogs.LastOrDefault().Text;
 
     /// <summary>The page in front: the top modal or popup, the open flyout menu, or the current page of the detail.</summary>
     public Page Page => Front(Window.Navigation.ModalStack.LastOrDefault() ?? Window.Page);
@@ -55,11 +58,12 @@ public sealed partial class Phone
         var phone = new Phone();
         phone.Act(() =>
         {
-            var types = app.GetTypes();
-            var application = (MauiApplication)Activator.CreateInstance(types.Single(type => type.IsDefined(typeof(ApplicationAttribute))),
+            // The classes the manifest names: the application, and the activity the launcher starts.
+            Type Named(Func<Type, bool> entry, string what) => app.GetTypes().FirstOrDefault(entry) ?? throw new InvalidOperationException($"{app.GetName().Name} has no {what}.");
+            var application = (MauiApplication)Activator.CreateInstance(Named(type => type.IsDefined(typeof(ApplicationAttribute)), "[Application] class"),
                 IntPtr.Zero, JniHandleOwnership.DoNotTransfer)!;
             application.OnCreate();
-            var activity = (Activity)Activator.CreateInstance(types.Single(type => type.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true))!;
+            var activity = (Activity)Activator.CreateInstance(Named(type => type.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true, "main launcher activity"))!;
             activity.PerformCreate(null);
             activity.PerformStart();
             var context = phone._context = new MauiContext(new Services(application.Services, phone));
@@ -74,17 +78,24 @@ public sealed partial class Phone
         return phone;
     }
 
+    /// <summary>The back button: it cancels an open alert, closes a popup or modal, the menu, or the page.</summary>
     public void Back() => Act(() =>
     {
-        if (Window.Navigation.ModalStack.LastOrDefault() is { } modal)
+        if (_dialogs.Count > 0)
+        {
+            _dialogs[^1].Cancel();
+            _dialogs.RemoveAt(_dialogs.Count - 1);
+        }
+        else if (Window.Navigation.ModalStack.LastOrDefault() is { } modal)
         {
             if (!modal.SendBackButtonPressed()) Window.Navigation.PopModalAsync();
         }
+        else if (Window.Page is FlyoutPage { IsPresented: true } flyout) flyout.IsPresented = false;
         else if (!Window.Page!.SendBackButtonPressed()) Console.WriteLine("(back: the app goes to the background)");
     });
 
     /// <summary>Opens the flyout menu of the root FlyoutPage.</summary>
-    public void Menu() => Act(() => (Window.Page as FlyoutPage ?? throw new InvalidOperationException("This screen has no menu.")).IsPresented = true);
+    public void Menu() => Act(() => (Free() && Window.Page is FlyoutPage flyout ? flyout : throw new InvalidOperationException("This screen has no menu.")).IsPresented = true);
 
     /// <summary>Answers the open alert (yes/no or a button), action sheet (a button or its number) or prompt (the text, or its cancel button).</summary>
     public void Answer(string text) => Act(() =>
@@ -96,18 +107,20 @@ public sealed partial class Phone
     });
 
     /// <summary>The open barcode scanner reads a code.</summary>
-    public void Scan(string text) => Act(() => (CameraView.Current ?? throw new InvalidOperationException("No scanner is open.")).Detect(text));
+    public void Scan(string text) => Act(() => ((Free() ? CameraView.Current : null) ?? throw new InvalidOperationException("No scanner is open.")).Detect(text));
+
+    bool Free() => _dialogs.Count == 0 ? true : throw new InvalidOperationException("An alert is open: answer it.");
 
     /// <summary>The file that the camera or gallery hands the app from now on; empty is the user cancelling.</summary>
     public void Photo(string path) => AndroidDevice.PhotoFile = path.Length == 0 ? null : Path.GetFullPath(path);
 
     Task<bool> Alert(Page page, AlertArguments a) => Open($"{a.Message}\nanswer: {a.Accept ?? a.Cancel}{(a.Accept is null ? "" : " (yes) | " + a.Cancel + " (no)")}",
-        a.Title, text => Is(text, a.Accept, "yes") ? (a.Accept is not null, true) : (false, a.Accept is null || Is(text, a.Cancel, "no")));
+        a.Title, false, text => Is(text, a.Accept, "yes") ? (a.Accept is not null, true) : (false, a.Accept is null || Is(text, a.Cancel, "no")));
 
     Task<string?> ActionSheet(Page page, ActionSheetArguments a)
     {
         var choices = a.Buttons.Append(a.Destruction).Append(a.Cancel).OfType<string>().ToList();
-        return Open(string.Join("\n", choices.Select((choice, i) => $"{i + 1}. {choice}")), a.Title, text =>
+        return Open(string.Join("\n", choices.Select((choice, i) => $"{i + 1}. {choice}")), a.Title, null, text =>
         {
             var choice = choices.FirstOrDefault(c => Is(text, c)) ?? (int.TryParse(text, out var n) && n > 0 && n <= choices.Count ? choices[n - 1] : null);
             return (choice, choice is not null);
@@ -115,9 +128,9 @@ public sealed partial class Phone
     }
 
     Task<string?> Prompt(Page page, PromptArguments a) =>
-        Open($"{a.Message}\nanswer: the text ({a.Placeholder ?? a.InitialValue}), or {a.Cancel}", a.Title, text => (Is(text, a.Cancel) ? null : text, true));
+        Open($"{a.Message}\nanswer: the text ({a.Placeholder ?? a.InitialValue}), or {a.Cancel}", a.Title, null, text => (Is(text, a.Cancel) ? null : text, true));
 
-    Task<T> Open<T>(string text, string? title, Func<string, (T Value, bool Done)> answer)
+    Task<T> Open<T>(string text, string? title, T cancel, Func<string, (T Value, bool Done)> answer)
     {
         var result = new TaskCompletionSource<T>();
         _dialogs.Add(($"-- {title} --\n{text}", reply =>
@@ -125,7 +138,7 @@ public sealed partial class Phone
             var (value, done) = answer(reply);
             if (done) result.SetResult(value);
             return done;
-        }));
+        }, () => result.SetResult(cancel)));
         return result.Task;
     }
 
@@ -147,8 +160,8 @@ public sealed partial class Phone
         return handler;
     }
 
-    /// <summary>Runs the action on the main thread, then waits until the app settles.</summary>
-    void Act(Action action)
+    /// <summary>Runs the action on the app's main thread, then waits until the app settles.</summary>
+    public void Act(Action action)
     {
         Run(action);
         Settle();

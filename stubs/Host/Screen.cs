@@ -39,8 +39,7 @@ public sealed partial class Phone
     }
 
     (Action? Tap, Action<string>? Type) Target(int number) =>
-        _dialogs.Count > 0 ? throw new InvalidOperationException("An alert is open: answer it.")
-        : number > 0 && number <= _targets.Count ? _targets[number - 1] : throw new InvalidOperationException($"No {number} on this screen.");
+        Free() && number > 0 && number <= _targets.Count ? _targets[number - 1] : throw new InvalidOperationException($"No {number} on this screen.");
 
     void Draw()
     {
@@ -58,7 +57,7 @@ public sealed partial class Phone
         for (Element? element = page; element is not null; element = element.Parent)
         {
             if (element is Page owner)
-                toolbar.AddRange(owner.ToolbarItems.Select(item => Number(item.IsEnabled, ((IMenuItemController)item).Activate) + (item.Text ?? Name(item.IconImageSource))));
+                toolbar.AddRange(owner.ToolbarItems.Select(item => Number(item.IsEnabled, ((IMenuItemController)item).Activate) + (Readable(item.Text) ?? Name(item.IconImageSource) ?? item.AutomationId ?? "icon")));
         }
         if (toolbar.Count > 0) _lines.Add("toolbar: " + string.Join("  ", toolbar));
         if (NavigationPage.GetTitleView(page) is { } title) Walk(title, "");
@@ -97,10 +96,10 @@ public sealed partial class Phone
                 Put(pad, Text(label));
                 break;
             case Button button:
-                Put(pad, Number(button.IsEnabled, button.SendClicked) + $"({Readable(button.Text) ?? Name(button.ImageSource) ?? button.AutomationId})");
+                Put(pad, Number(button.IsEnabled, button.SendClicked) + $"({Readable(button.Text) ?? Name(button.ImageSource) ?? button.AutomationId ?? "icon"})");
                 break;
             case ImageButton button:
-                Put(pad, Number(button.IsEnabled, button.SendClicked) + $"({Name(button.Source) ?? button.AutomationId})");
+                Put(pad, Number(button.IsEnabled, button.SendClicked) + $"({Name(button.Source) ?? button.AutomationId ?? "icon"})");
                 break;
             case InputView input:
                 var shown = input is Entry { IsPassword: true } ? new string('*', input.Text?.Length ?? 0) : input.Text;
@@ -128,6 +127,9 @@ public sealed partial class Phone
                 break;
             case ActivityIndicator { IsRunning: true }:
                 Put(pad, "(busy)");
+                break;
+            case WebView web:
+                Put(pad, web.Source is HtmlWebViewSource html ? Html(html.Html) : $"(web page {(web.Source as UrlWebViewSource)?.Url})");
                 break;
             case CameraView { CameraEnabled: true }:
                 Put(pad, "(camera: scan TEXT)");
@@ -285,8 +287,10 @@ public sealed partial class Phone
     static string? Text(Label label)
     {
         var text = label.FormattedText is { } formatted ? string.Concat(formatted.Spans.Select(span => span.Text)) : label.Text;
-        return label.TextType == TextType.Html && text is not null ? WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(text, @"<br\s*/?>|</p>", "\n"), "<[^>]+>", "")) : text;
+        return label.TextType == TextType.Html ? Html(text) : text;
     }
+
+    static string? Html(string? html) => html is null ? null : WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(html, @"<br\s*/?>|</p>", "\n"), "<[^>]+>", ""));
 
     static string? Name(ImageSource? source) => source switch
     {

@@ -3,7 +3,6 @@ using System.Linq;
 using EvdeTo.Controls.DataFormElements;
 using EvdeTo.Helpers;
 using EvdeTo.Helpers.Extensions;
-using EvdeTo.Resources.Themes;
 using EvdeTo.ViewModel.Event.Feedback;
 using EvdeTo.Views.Shared;
 using Jolly.Eventleaf.Api.Models.Common.FormElements;

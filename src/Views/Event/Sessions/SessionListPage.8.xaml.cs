@@ -2,12 +2,9 @@ namespace EvdeTo.Views.Event.Sessions;
 
 using CommunityToolkit.Maui.Views;
 using Jolly.Eventleaf.Api.Models.Guide;
-using Jolly.Eventleaf.Api.Services;
-using EvdeTo.ViewModels.Event.Sessions;
 using Microsoft.Maui.Controls;
 using Mopups.Services;
 using System.Runtime.CompilerServices;
-using EvdeTo.Views.Popup;
 using EvdeTo.Views.Shared;
 using ZXing.Net.Maui;
 

@@ -1,7 +1,6 @@
 using EvdeTo.ViewModel.Event.Sessions;
 using EvdeTo.Helpers;
 using EvdeTo.Helpers.Extensions;
-using EvdeTo.Services.Navigation;
 using EvdeTo.Views.Shared;
 using Mopups.Services;
 using EvdeTo.LocalizedResources;

@@ -1,23 +1,9 @@
 using System.Collections.Immutable;
 using System.Text.Json;
 using CommunityToolkit.Mvvm.Messaging;
-using EvdeTo.Extensions;
-using EvdeTo.Handlers;
-using EvdeTo.Models;
-using EvdeTo.Shared.Extensions;
-using EvdeTo.Tools;
-using EvdeTo.Views.Bases;
-using EvdeTo.Views.Cells;
-using EvdeTo.Views.Event.Exhibitors.ExhibitorPresent;
 using EvdeTo.Views.Shared;
-using Dalladex.Eventleaf.Api.Models.DTOs.SessionPackages;
-using Dalladex.Eventleaf.Api.Models.Entities;
-using Dalladex.Eventleaf.Api.Models.Requests.Event.SessionPackages;
-using Dalladex.Eventleaf.Api.Models.Responses.Event.SessionPackages;
-using Dalladex.Eventleaf.Api.Models.TypeCodes;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Graphics;
-using Menu = Dalladex.Eventleaf.Api.Models.Entities.Menu;
 
 namespace EvdeTo.Views.Event.Sessions
 {

@@ -1,15 +1,6 @@
 using System;
 using Microsoft.Maui.Controls;
-using EvdeTo.Views.Analytics;
-using EvdeTo.Views.Event.Maps;
-using EvdeTo.Views.Event.Sessions.Attendee;
-using EvdeTo.Views.Event.Sessions.OtherList;
-using EvdeTo.Views.Event.Sessions.PresenterList;
-using EvdeTo.Views.Event.Sessions.Reviews;
-using EvdeTo.Views.Speakers;
 using EvdeTo.Views.Shared;
-using EvdeTo.Views.Sponsors;
-using EvdeTo.Views.TwitterFeeds;
 using FFImageLoading.Maui;
 using FFImageLoading.Transformations;
 using Jolly.Eventleaf.Api.Models.Guide;

@@ -1,11 +1,7 @@
 using CommunityToolkit.Maui.Converters;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using CommunityToolkit.Mvvm.Messaging;
-using EvdeTo.Core;
-using EvdeTo.Services;
-using EvdeTo.ViewModels.Event.Sessions;
 using EvdeTo.Views.Shared;
-using EvdeTo.Views.Shared.ListItems;
 using Jolly.Eventleaf.Api.Models.Guide;
 
 namespace EvdeTo.Views.Event.Sessions;

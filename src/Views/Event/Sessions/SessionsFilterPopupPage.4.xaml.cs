@@ -17,7 +17,7 @@ public partial class SessionsFilterPopupPage : PopupPage
             // the nearest ancestor whose binding context is SessionsFilterPopupPageViewModel.
             tapGesture.SetBinding(TapGestureRecognizer.CommandProperty, new Binding(
                 nameof(SessionsFilterPopupPageViewModel.SessionTypeSelectedCommand),
-                source: new RelativeSource(RelativeSourceMode.FindAncestorBindingContext, typeof(SessionsFilterPopupPageViewModel))));
+                source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(SessionsFilterPopupPageViewModel))));
             // "." passes the row's own SessionTypesViewModel as the parameter, so the command
             // knows which type was tapped.
             tapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));

@@ -8,7 +8,6 @@ using EvdeTo.Helpers.Extensions;
 
 namespace EvdeTo.Views.Event.Sessions;
 
-[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class SessionsFilterPopupPage : PopupPage
 {
     /// <summary>
