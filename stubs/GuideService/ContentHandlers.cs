@@ -73,6 +73,9 @@ static class ContentHandlers
             (d.IsCheckInCodeRequired, d.IsCheckOutCodeRequired) = (!string.IsNullOrEmpty(s.CheckInCode), !string.IsNullOrEmpty(s.CheckOutCode));
             d.Speakers = c.Ev.Speakers.Where(p => s.SpeakerIds.Contains(p.EventSpeakerId)).Select(p => Sum(c, p)).ToList();
             d.Sponsors = c.Ev.Sponsors.Where(p => s.SponsorIds.Contains(p.SponsorId)).Select(p => Sum(c, p)).ToList();
+            d.Attendees = ((List<EventAttendeeListItemModel>)h["GetEventAttendeeList"](c)!)
+                .Where(a => c.Ev.Registrations.Any(r => r.RegistrationId == a.RegistrationId && r.SessionIds.Contains(s.EventSessionId))).ToList();
+            d.HasFeedbackForm = s.Feedback != null;
             c.Points($"Session:{s.EventSessionId}", t => t.PointsPerUniqueSessionView);
             return d;
         };

@@ -42,7 +42,7 @@ public sealed partial class Phone
     public string? Dialog => _dialogs.LastOrDefault().Text;
 
     /// <summary>The page in front: the top modal or popup, the open flyout menu, or the current page of the detail.</summary>
-    public Page Page => Front(Window.Navigation.ModalStack.LastOrDefault() ?? Window.Page);
+    public Page Page => Front(Window.Navigation.ModalStack.LastOrDefault() ?? Window.Page!);
 
     static Page Front(Page page) => page switch
     {
@@ -163,8 +163,9 @@ public sealed partial class Phone
     /// <summary>Runs the action on the app's main thread, then waits until the app settles.</summary>
     public void Act(Action action)
     {
+        var timers = Timer.ActiveCount;
         Run(action);
-        Settle();
+        Settle(timers);
     }
 
     void Run(Action action)
@@ -191,15 +192,22 @@ public sealed partial class Phone
         _lastRequest = Environment.TickCount64;
     }
 
-    /// <summary>Waits (up to 30 s) until nothing runs or waits on the main thread, no request is under way, and that lasted 250 ms.</summary>
-    public void Settle()
+    /// <summary>Waits (up to 30 s) until nothing runs or waits on the main thread, no request is under way and that lasted
+    /// 250 ms, no more timers (delays) are pending than <paramref name="timers"/> (up to 3 s), and no spinner turns on the
+    /// page in front (as a user waits for it, up to 5 s).</summary>
+    public void Settle(long timers = long.MaxValue)
     {
         for (var start = Environment.TickCount64; Environment.TickCount64 - start < 30_000; Thread.Sleep(20))
         {
+            var waited = Environment.TickCount64 - start;
             if (_main.Pending == 0 && _requests == 0 && ThreadPool.PendingWorkItemCount == 0
-                && Environment.TickCount64 - Math.Max(_lastRequest, _main.LastWork) > 250) return;
+                && Environment.TickCount64 - Math.Max(_lastRequest, _main.LastWork) > 250
+                && (Timer.ActiveCount <= timers || waited > 3_000) && (_dialogs.Count > 0 || waited > 5_000 || !Spinning(Page))) return;
         }
     }
+
+    static bool Spinning(Element element) => element is not VisualElement { IsVisible: false }
+        && (element is ActivityIndicator { IsRunning: true } or RefreshView { IsRefreshing: true } || Children(element).Any(Spinning));
 
     /// <summary>The app's main (UI) thread: work posted to it runs there in order.</summary>
     sealed class MainThread : SynchronizationContext

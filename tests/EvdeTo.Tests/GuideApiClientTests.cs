@@ -77,12 +77,12 @@ public class GuideApiClientTests(ServerFixture server)
         SignIn("ann@example.com", "ann-pass");
         Assert.True(SelectedEventHelper.Instance.Load(1));
         var ticket = GuideApiClient.GetMyTicket(1)!;
-        Assert.Equal((ResultCodes.Success, "Test Summit", "Ann Archer", "T-61"),
+        Assert.Equal((ResultCodes.Success, "Harbour Tech Summit 2027", "Ann Archer", "HTS-0061"),
             (ticket.ResultCode, ticket.Data.EventName, ticket.Data.RegistrantName, ticket.Data.ConfirmationCode));
         Assert.Equal(["Day 1", "Day 2"], ticket.Data.Tickets["Full pass"]);
 
         var session = GuideApiClient.GetEventSessionDetail(11)!.Data;
-        Assert.Equal(("Keynote", "Sam Okafor", "Keynote", server.Url + "/guide/v1/files/slides.pdf"),
+        Assert.Equal(("Opening keynote: ports that think", "Sam Okafor", "Keynote", server.Url + "/guide/v1/files/keynote-slides.pdf"),
             (session.Title, session.Speakers.Single().Name, session.Tags.Single().TagName, session.Documents.Single().DocumentUri));
 
         // A refusal comes back with its code and message, and no data.

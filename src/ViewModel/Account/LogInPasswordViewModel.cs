@@ -29,17 +29,15 @@ public partial class LogInPasswordViewModel : BaseViewModel
 
     [ObservableProperty] private string? _email;
     [ObservableProperty] private string? _password;
-    [ObservableProperty] private string? _errorMessage;
 
     [RelayCommand]
     private async Task LogIn()
     {
         try
         {
-            ErrorMessage = null;
             if (string.IsNullOrEmpty(Email) || string.IsNullOrEmpty(Password))
             {
-                ErrorMessage = Strings.RequiredField;
+                ShowErrorMessage(Strings.LogIn, Strings.RequiredField);
                 return;
             }
 
@@ -47,7 +45,7 @@ public partial class LogInPasswordViewModel : BaseViewModel
             var result = await GuideApiClient.LogIn(Email, Password);
             if (result?.ResultCode == ResultCodes.UnauthorizedAccess)
             {
-                ErrorMessage = Strings.InvalidCredentialsMessage;
+                ShowErrorMessage(Strings.LogIn, Strings.InvalidCredentialsMessage);
                 return;
             }
 
