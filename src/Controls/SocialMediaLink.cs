@@ -23,6 +23,7 @@ public class SocialMediaLink : ContentView
         var button = new CustomImageButton { ImageHeightRequest = 20, ImageWidthRequest = 20, ButtonHeightRequest = 40, ButtonWidthRequest = 40 };
         button.SetBinding(CustomImageButton.ImageProperty, new Binding(nameof(Icon), source: this));
         button.SetBinding(CustomImageButton.ButtonColorProperty, new Binding(nameof(ButtonColor), source: this));
+        button.SetBinding(CustomImageButton.CommandProperty, new Binding(nameof(Command), source: this));
 
         var handle = new Label { VerticalOptions = LayoutOptions.Center, LineBreakMode = LineBreakMode.TailTruncation };
         handle.SetDynamicResource(Label.TextColorProperty, "HyperlinkColor");

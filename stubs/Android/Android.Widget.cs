@@ -104,6 +104,8 @@ namespace Android.Widget
 
     public class RadioButton(Context context) : CompoundButton(context);
 
+    public class CheckBox(Context context) : CompoundButton(context);
+
     public class Switch(Context context) : CompoundButton(context)
     {
         public string? TextOn { get; set; }

@@ -2,8 +2,9 @@
 // phone supplies and net10.0 lacks, through their internal SetDefault/SetCurrent hooks: Preferences
 // kept in a JSON file, FileSystem folders, Launcher/Browser/Share that print what they are asked to
 // open or share, MediaPicker that hands back the photo the host gives (PhotoFile), DeviceInfo of an
-// Android phone, and a dispatcher and MainThread that run work on the calling thread. The app's
-// documents folder (SpecialFolder.MyDocuments) is its private files folder, as on Android.
+// Android phone, a dispatcher that queues work on the main thread's loop, and a MainThread that runs
+// work on the calling thread. The app's documents folder (SpecialFolder.MyDocuments) is its private
+// files folder, as on Android.
 using System.Collections.Concurrent;
 using System.Globalization;
 using System.Reflection;
@@ -220,7 +221,9 @@ public static class AndroidDevice
         }
     }
 
-    /// <summary>Runs dispatched work at once on the calling thread; delays and timers on the thread pool.</summary>
+    /// <summary>Queues dispatched work behind the work under way on a thread that has a loop (the main
+    /// thread's SynchronizationContext), as Android's looper does, else runs it at once on the calling
+    /// thread; delays and timers on the thread pool.</summary>
     private sealed class DeviceDispatcher : IDispatcher, IDispatcherProvider
     {
         public bool IsDispatchRequired => false;
@@ -229,7 +232,8 @@ public static class AndroidDevice
 
         public bool Dispatch(Action action)
         {
-            action();
+            if (SynchronizationContext.Current is { } looper) looper.Post(_ => action(), null);
+            else action();
             return true;
         }
 

@@ -37,6 +37,7 @@ static class AccountHandlers
         h["GetUserAccountStatus"] = c =>
         {
             var u = c.S.User(c.Qs("email")) ?? throw NoAccount;
+            if (!u.EmailConfirmed) throw new Fail(ResultCodes.UserEmailUnconfirmed, "The e-mail address is not confirmed yet.");
             var e = c.S.D.Events;
             return new UserAccountStatusModel
             {

@@ -2,9 +2,10 @@
 // the app: the device stand-in, the app class the manifest names ([Application], whose OnCreate builds
 // the MauiApp), the launcher activity's create and start, then the App's window, made through
 // IApplication.CreateWindow, created and activated (so App.OnStart runs). Pages get a handler with no
-// platform view, so they are platform-enabled; views get the handlers the app registers itself. The
-// window's services answer MAUI's alerts, action sheets and prompts from the user (Answer). The app
-// runs on one main thread; each action waits until the app's work settles. Screen.cs shows the screen.
+// platform view, so they are platform-enabled; views get the handlers the app registers itself, and
+// named font sizes are the renderer's. The window's services answer MAUI's alerts, action sheets and
+// prompts from the user (Answer). The app runs on one main thread; each action waits until the app's
+// work settles. Screen.cs shows the screen.
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Reflection;
@@ -55,6 +56,7 @@ public sealed partial class Phone
     public static Phone Start(Assembly app)
     {
         AndroidDevice.Start();
+        DependencyService.RegisterSingleton<IFontNamedSizeService>(new FontSizes());
         var phone = new Phone();
         phone.Act(() =>
         {
@@ -265,8 +267,22 @@ public sealed partial class Phone
             GetKeyedService(serviceType, serviceKey) ?? throw new InvalidOperationException($"No {serviceType} for {serviceKey}.");
     }
 
-    /// <summary>The handler of the window and of each page: no platform view, nothing drawn.</summary>
-    sealed class Renderer() : ElementHandler<IElement, object>(new PropertyMapper<IElement>()), IViewHandler
+    /// <summary>The renderer's named font sizes (FontSize="Small" in XAML), in Android's sp.</summary>
+    sealed class FontSizes : IFontNamedSizeService
+    {
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+        {
+            NamedSize.Micro => 10, NamedSize.Medium => 17, NamedSize.Large => 22, NamedSize.Body or NamedSize.Subtitle => 16,
+            NamedSize.Header => 96, NamedSize.Title => 24, NamedSize.Caption => 12, _ => 14,
+        };
+    }
+
+    /// <summary>The handler of the window and of each page: no platform view, nothing drawn. A navigation page's
+    /// push or pop shows the new stack at once and is finished, as the platform's navigation view reports it.</summary>
+    sealed class Renderer() : ElementHandler<IElement, object>(new PropertyMapper<IElement>(), new CommandMapper<IElement, IElementHandler>
+    {
+        [nameof(IStackNavigation.RequestNavigation)] = (_, view, request) => ((IStackNavigation)view).NavigationFinished(((NavigationRequest)request!).NavigationStack),
+    }), IViewHandler
     {
         public bool HasContainer { get; set; }
         public object? ContainerView => null;

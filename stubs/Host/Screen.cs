@@ -68,8 +68,9 @@ public sealed partial class Phone
     {
         if (element is VisualElement { IsVisible: false } or VisualElement { Opacity: <= 0 }) return;
         var view = element as View;
-        var tap = view?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
-        Wrap(tap is null ? null : Number(view!.IsEnabled, () => SendTapped.Invoke(tap, [view, null])), pad, inner => Draw(element, inner),
+        // A tap reaches every tap recognizer of the view, as on the phone.
+        var taps = view?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() ?? [];
+        Wrap(taps.Count == 0 ? null : Number(view!.IsEnabled, () => taps.ForEach(tap => SendTapped.Invoke(tap, [view, null]))), pad, inner => Draw(element, inner),
             () => SemanticProperties.GetDescription(element) ?? element.AutomationId ?? Describe(element) ?? element.GetType().Name);
     }
 
@@ -96,10 +97,10 @@ public sealed partial class Phone
                 Put(pad, Text(label));
                 break;
             case Button button:
-                Put(pad, Number(button.IsEnabled, button.SendClicked) + $"({Readable(button.Text) ?? Name(button.ImageSource) ?? button.AutomationId ?? "icon"})");
+                Put(pad, Number(button.IsEnabled, Press(button)) + $"({Readable(button.Text) ?? Name(button.ImageSource) ?? button.AutomationId ?? "icon"})");
                 break;
             case ImageButton button:
-                Put(pad, Number(button.IsEnabled, button.SendClicked) + $"({Name(button.Source) ?? button.AutomationId ?? "icon"})");
+                Put(pad, Number(button.IsEnabled, Press(button)) + $"({Name(button.Source) ?? button.AutomationId ?? "icon"})");
                 break;
             case InputView input:
                 var shown = input is Entry { IsPassword: true } ? new string('*', input.Text?.Length ?? 0) : input.Text;
@@ -254,7 +255,7 @@ public sealed partial class Phone
                     // As Android's performClick: the button toggles (a radio button only turns on), then its click listeners run.
                     button.Checked = radio || !button.Checked;
                     button.PerformClick();
-                }) + (radio ? $"radio {(button.Checked ? "(o)" : "( )")} {button.Text}" : $"switch: {(button.Checked ? "on" : "off")} {button.Text}"));
+                }) + (radio ? $"radio {(button.Checked ? "(o)" : "( )")} {button.Text}" : $"{(button is Android.Widget.CheckBox ? "checkbox" : "switch")}: {(button.Checked ? "on" : "off")} {button.Text}"));
                 break;
             case Android.Widget.TextView text:
                 Put(pad, text.Text);
@@ -280,6 +281,14 @@ public sealed partial class Phone
     {
         if (Readable(text) is { } shown) _lines.AddRange(shown.Split('\n').Select(line => pad + line.Trim()));
     }
+
+    /// <summary>A finger on a button: it is pressed, released, then clicked.</summary>
+    static Action Press(IButtonController button) => () =>
+    {
+        button.SendPressed();
+        button.SendReleased();
+        button.SendClicked();
+    };
 
     /// <summary>The text without icon-font glyphs (private-use characters), which show no letters.</summary>
     static string? Readable(string? text) => Regex.Replace(text ?? "", "[\uE000-\uF8FF]", "").Trim() is { Length: > 0 } shown ? shown : null;

@@ -43,6 +43,8 @@ public class SliderControl: DataFormElementControl<MobileSliderFormElement>
             };
             SliderLabel = valueText;
             ControlStackLayout.Children.Add(SliderLabel);
+            // The value shown is the answer until the slider moves.
+            FormElement.Value ??= valueText.Text;
         }
         catch (Exception exception)
         {

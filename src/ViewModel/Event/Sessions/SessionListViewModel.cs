@@ -201,6 +201,8 @@ public partial class SessionListViewModel : BaseViewModel
                               SelectedEventHelper.Instance.SessionListFilterFavoriteType != SelectedEventHelper.Instance.DefaultSessionListFilterFavoriteType ||
                               SelectedEventHelper.Instance.SessionListFilterSessionType !=
                               SessionTypes.All;
+            // The summary changes with the filters even while one stays applied.
+            OnPropertyChanged(nameof(FilterSummaryText));
             // The page count is reset before the list is redisplayed, so the new filter starts
             // again from the first 100 items.
             ResetGroupedAllSessionsList();
