@@ -34,7 +34,7 @@ public class MeetingMessageTests(ServerFixture app)
         Assert.True(expected(Phone.Page), Phone.Page.GetType().Name);
     }
 
-    /// <summary>Ann's meetings page, as the dashboard's Meetings tile opens it.</summary>
+    /// <summary>The user's meetings page of the event, as the dashboard's Meetings tile opens it.</summary>
     void OpenMeetings(string email = "ann@example.com", string password = "ann-pass", int eventId = 1)
     {
         app.OpenEvent(email, password, eventId);
@@ -109,7 +109,7 @@ public class MeetingMessageTests(ServerFixture app)
         Tap("(ic_circle_plus)");
         Assert.Contains("Event ended", Phone.Dialog);
         Phone.Answer("OK");
-        Shows(p => p is MeetingListPage);
+        Assert.IsType<MeetingListPage>(Phone.Page);
     }
 
     [Fact]

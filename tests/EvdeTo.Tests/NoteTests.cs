@@ -32,7 +32,7 @@ public class NoteTests(ServerFixture app)
         Assert.True(expected(Phone.Page), Phone.Page.GetType().Name);
     }
 
-    /// <summary>Opens the notes of session 13, speaker 31 or exhibitor 41 (or the other given one) from its page, as its Notes button does.</summary>
+    /// <summary>Opens the notes of the session, speaker or exhibitor from its page, as its Notes button does.</summary>
     void OpenNotes(string kind, int id)
     {
         Phone.Act(kind switch
@@ -89,9 +89,9 @@ public class NoteTests(ServerFixture app)
     public void AddsANoteOfEachKindFromItsList()
     {
         app.OpenEvent("ann@example.com", "ann-pass");
-        foreach (var kind in new[] { "Session", "Speaker", "Exhibitor" })
+        foreach (var (kind, id) in new[] { ("Session", 13), ("Speaker", 31), ("Exhibitor", 41) })
         {
-            OpenNotes(kind, 13 + (kind == "Speaker" ? 18 : kind == "Exhibitor" ? 28 : 0));
+            OpenNotes(kind, id);
             var list = Phone.Page;
             Tap("(icon)");
             Phone.Type(N("editor"), $"New {kind} note");
@@ -168,6 +168,8 @@ public class NoteTests(ServerFixture app)
         Assert.Contains("[-] (SEND)", Phone.Screen());
         Phone.Type(N("entry"), "not-an-address");
         Assert.Contains("[-] (SEND)", Phone.Screen());
+        Phone.Type(N("entry"), "ann@example.com");
+        Assert.DoesNotContain("[-] (SEND)", Phone.Screen());
         Phone.Back();
 
         // From the summary's agenda list no session is chosen yet.
@@ -175,14 +177,14 @@ public class NoteTests(ServerFixture app)
         Tap("(icon)");
         Phone.Type(N("editor"), "Orphan note");
         Tap("SAVE");
-        Assert.Contains("Agenda", Phone.Dialog);
+        Assert.Contains("Select an item from Agenda.", Phone.Dialog);
         Phone.Answer("OK");
         Phone.Back();
         OpenNotes("Speaker", 32);
         Tap("(icon)");
         Phone.Type(N("editor"), "   ");
         Tap("SAVE");
-        Assert.NotNull(Phone.Dialog);
+        Assert.Contains("The note cannot be empty.", Phone.Dialog);
         Phone.Answer("OK");
         Assert.DoesNotContain(app.Received, r => r.Contains("SendExported") || r.Contains("SaveSessionNote") || r.Contains("SaveSpeakerNote"));
     }

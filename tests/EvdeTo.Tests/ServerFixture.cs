@@ -34,13 +34,17 @@ public sealed class ServerFixture : IDisposable
     public static void SignIn(string email, string password) =>
         (SettingsHelper.Instance.Email, SettingsHelper.Instance.Password) = (email, password);
 
-    /// <summary>Signs in and opens the event's dashboard afresh, as the menu's "Reload event" does.</summary>
-    public void OpenEvent(string email, string password, int eventId = 1) => Phone.Act(() =>
+    /// <summary>Closes any alert left open, signs in and opens the event's dashboard afresh, as the menu's "Reload event" does.</summary>
+    public void OpenEvent(string email, string password, int eventId = 1)
     {
-        SignIn(email, password);
-        SettingsHelper.Instance.LastEventId = eventId;
-        NavigationService.ReloadEvent();
-    });
+        while (Phone.Dialog != null) Phone.Back();
+        Phone.Act(() =>
+        {
+            SignIn(email, password);
+            SettingsHelper.Instance.LastEventId = eventId;
+            NavigationService.ReloadEvent();
+        });
+    }
 
     public void Dispose() => Server.StopAsync().GetAwaiter().GetResult();
 }
