@@ -3,7 +3,7 @@ using EvdeTo.Controls.OrientationSetter;
 using EvdeTo.LocalizedResources;
 using EvdeTo.ViewModel.Event.Sessions;
 using EvdeTo.Views.Shared;
-using Jolly.Fentevik.Api.Models.Guide;
+using Jolly.Eventleaf.Api.Models.Guide;
 using Jolly.Fentevik.Api.Services;
 
 namespace EvdeTo.Views.Event.Sessions;
