@@ -11,10 +11,18 @@ namespace EvdeTo.Tests;
 [Collection("server")]
 public class PollQuestionSurveyTests(ServerFixture app)
 {
+    /// <summary>The screen once it shows the text (a page may still be closing or loading after its pause), up to 10 s.</summary>
+    string Until(string text)
+    {
+        var screen = app.Phone.Screen();
+        for (var i = 0; i < 100 && !screen.Contains(text); i++, Thread.Sleep(100)) screen = app.Phone.Screen();
+        return screen;
+    }
+
     /// <summary>Taps the innermost numbered thing on the first screen line (after the other text) that holds the text.</summary>
     void Tap(string text, string after = "")
     {
-        var screen = app.Phone.Screen();
+        var screen = Until(text);
         var m = new Regex(@"\[(\d+)\] (?!\[\d)[^\n]*" + Regex.Escape(text)).Match(screen, Math.Max(screen.IndexOf(after), 0));
         Assert.True(m.Success, $"No \"{text}\" on:\n{screen}");
         app.Phone.Tap(int.Parse(m.Groups[1].Value));
@@ -64,15 +72,13 @@ public class PollQuestionSurveyTests(ServerFixture app)
         Open("mo@example.com", "mo-pass", "Polls", "Panel: data at sea", "Posted", "Best panelist?");
         Assert.Matches(@"Posted Dec 01, 2026\n1 responses[\s\S]*Best panelist\?", app.Phone.Screen());
         Tap("View responses");
-        Assert.Contains("Best panelist?\nSam\n0\nLena\n100%\n1", app.Phone.Screen());
+        Assert.Contains("Best panelist?\nSam\n0\nLena\n100%\n1", Until("Best panelist?\nSam\n0\nLena\n100%\n1"));
 
         // The counts follow the answers while the page is open.
         SignIn("ann@example.com", "ann-pass");
         GuideApiClient.SubmitPollResponse(93, "Sam");
         SignIn("mo@example.com", "mo-pass");
-        var screen = "";
-        for (var i = 0; i < 40 && !screen.Contains("2 responses"); i++, Thread.Sleep(250)) screen = app.Phone.Screen();
-        Assert.Contains("Best panelist?\nSam\n50%\n1\nLena\n50%\n1", screen);
+        Assert.Contains("Best panelist?\nSam\n50%\n1\nLena\n50%\n1", Until("Best panelist?\nSam\n50%\n1\nLena\n50%\n1"));
     }
 
     [Fact]
