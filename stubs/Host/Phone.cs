@@ -27,6 +27,7 @@ public sealed partial class Phone
     IMauiContext _context = null!;
     int _requests;
     long _lastRequest;
+    readonly Delays _delays = new();
 
     Phone() => ActivitySource.AddActivityListener(new ActivityListener
     {
@@ -58,6 +59,7 @@ public sealed partial class Phone
         AndroidDevice.Start();
         DependencyService.RegisterSingleton<IFontNamedSizeService>(new FontSizes());
         var phone = new Phone();
+        phone._delays.App = app;
         phone.Act(() =>
         {
             // The classes the manifest names: the application, and the activity the launcher starts.
@@ -165,9 +167,9 @@ public sealed partial class Phone
     /// <summary>Runs the action on the app's main thread, then waits until the app settles.</summary>
     public void Act(Action action)
     {
-        var timers = Timer.ActiveCount;
+        var (timers, since) = (Timer.ActiveCount, Environment.TickCount64);
         Run(action);
-        Settle(timers);
+        Settle(timers, since);
     }
 
     void Run(Action action)
@@ -195,16 +197,42 @@ public sealed partial class Phone
     }
 
     /// <summary>Waits (up to 30 s) until nothing runs or waits on the main thread, no request is under way and that lasted
-    /// 250 ms, no more timers (delays) are pending than <paramref name="timers"/> (up to 3 s), and no spinner turns on the
-    /// page in front (as a user waits for it, up to 5 s).</summary>
-    public void Settle(long timers = long.MaxValue)
+    /// 250 ms, no more timers are pending than <paramref name="timers"/> and no Task.Delay of the app's begun since the
+    /// tick count <paramref name="since"/> is (up to 3 s), and no spinner turns on the page in front (as a user waits for
+    /// it, up to 5 s).</summary>
+    public void Settle(long timers = long.MaxValue, long since = long.MaxValue)
     {
         for (var start = Environment.TickCount64; Environment.TickCount64 - start < 30_000; Thread.Sleep(20))
         {
             var waited = Environment.TickCount64 - start;
             if (_main.Pending == 0 && _requests == 0 && ThreadPool.PendingWorkItemCount == 0
                 && Environment.TickCount64 - Math.Max(_lastRequest, _main.LastWork) > 250
-                && (Timer.ActiveCount <= timers || waited > 3_000) && (_dialogs.Count > 0 || waited > 5_000 || !Spinning(Page))) return;
+                && ((Timer.ActiveCount <= timers && !_delays.PendingSince(since)) || waited > 3_000) && (_dialogs.Count > 0 || waited > 5_000 || !Spinning(Page))) return;
+        }
+    }
+
+    /// <summary>The app's pauses (Task.Delay begun by the app's code) under way, with the tick count each began at, as the
+    /// runtime's task events tell.</summary>
+    sealed class Delays : System.Diagnostics.Tracing.EventListener
+    {
+        readonly ConcurrentDictionary<object, long> _pending = new();
+
+        public Assembly? App { get; set; }
+
+        public bool PendingSince(long since) => _pending.Values.Any(began => began >= since);
+
+        protected override void OnEventSourceCreated(System.Diagnostics.Tracing.EventSource source)
+        {
+            if (source.Name == "System.Threading.Tasks.TplEventSource")
+                EnableEvents(source, System.Diagnostics.Tracing.EventLevel.Informational, (System.Diagnostics.Tracing.EventKeywords)8);
+        }
+
+        protected override void OnEventWritten(System.Diagnostics.Tracing.EventWrittenEventArgs e)
+        {
+            if (e.EventName == "TraceOperationBegin" && e.Payload?[1] as string == "Task.Delay"
+                && new System.Diagnostics.StackTrace().GetFrames().Any(frame => frame.GetMethod()?.DeclaringType?.Assembly == App))
+                _pending[e.Payload[0]!] = Environment.TickCount64;
+            else if (e.EventName == "TraceOperationEnd") _pending.TryRemove(e.Payload![0]!, out _);
         }
     }
 
