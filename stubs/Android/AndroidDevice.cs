@@ -33,6 +33,11 @@ public static class AndroidDevice
     /// <summary>The photo that the camera takes or the gallery gives; null is the user cancelling.</summary>
     public static string? PhotoFile { get; set; }
 
+    /// <summary>Whether a dispatcher timer started at or after the tick count <paramref name="since"/> still runs.</summary>
+    public static bool TimerRunningSince(long since) => Timers.Values.Any(began => began >= since);
+
+    private static readonly ConcurrentDictionary<object, long> Timers = new();
+
     /// <summary>Every line the device printed: what was opened, shared, started, asked or notified.</summary>
     public static IReadOnlyCollection<string> Shown => Lines;
 
@@ -259,6 +264,7 @@ public static class AndroidDevice
         public void Start()
         {
             Stop();
+            Timers[this] = System.Environment.TickCount64;
             _timer = new Timer(_ =>
             {
                 if (!IsRepeating) Stop();
@@ -266,6 +272,10 @@ public static class AndroidDevice
             }, null, Interval, IsRepeating ? Interval : Timeout.InfiniteTimeSpan);
         }
 
-        public void Stop() => Interlocked.Exchange(ref _timer, null)?.Dispose();
+        public void Stop()
+        {
+            Interlocked.Exchange(ref _timer, null)?.Dispose();
+            Timers.TryRemove(this, out _);
+        }
     }
 }

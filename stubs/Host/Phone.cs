@@ -197,8 +197,8 @@ public sealed partial class Phone
     }
 
     /// <summary>Waits (up to 30 s) until nothing runs or waits on the main thread, no request is under way and that lasted
-    /// 250 ms, no more timers are pending than <paramref name="timers"/> and no Task.Delay of the app's begun since the
-    /// tick count <paramref name="since"/> is (up to 3 s), and no spinner turns on the page in front (as a user waits for
+    /// 250 ms, no more timers are pending than <paramref name="timers"/>, no dispatcher timer and no Task.Delay of the app's
+    /// begun since the tick count <paramref name="since"/> is (up to 3 s), and no spinner turns on the page in front (as a user waits for
     /// it, up to 5 s).</summary>
     public void Settle(long timers = long.MaxValue, long since = long.MaxValue)
     {
@@ -207,7 +207,7 @@ public sealed partial class Phone
             var waited = Environment.TickCount64 - start;
             if (_main.Pending == 0 && _requests == 0 && ThreadPool.PendingWorkItemCount == 0
                 && Environment.TickCount64 - Math.Max(_lastRequest, _main.LastWork) > 250
-                && ((Timer.ActiveCount <= timers && !_delays.PendingSince(since)) || waited > 3_000) && (_dialogs.Count > 0 || waited > 5_000 || !Spinning(Page))) return;
+                && ((Timer.ActiveCount <= timers && !_delays.PendingSince(since) && !AndroidDevice.TimerRunningSince(since)) || waited > 3_000) && (_dialogs.Count > 0 || waited > 5_000 || !Spinning(Page))) return;
         }
     }
 
