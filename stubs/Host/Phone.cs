@@ -167,9 +167,9 @@ public sealed partial class Phone
     /// <summary>Runs the action on the app's main thread, then waits until the app settles.</summary>
     public void Act(Action action)
     {
-        var (timers, since) = (Timer.ActiveCount, Environment.TickCount64);
+        var since = Environment.TickCount64;
         Run(action);
-        Settle(timers, since);
+        Settle(since);
     }
 
     void Run(Action action)
@@ -197,17 +197,16 @@ public sealed partial class Phone
     }
 
     /// <summary>Waits (up to 30 s) until nothing runs or waits on the main thread, no request is under way and that lasted
-    /// 250 ms, no more timers are pending than <paramref name="timers"/>, no dispatcher timer and no Task.Delay of the app's
-    /// begun since the tick count <paramref name="since"/> is (up to 3 s), and no spinner turns on the page in front (as a user waits for
-    /// it, up to 5 s).</summary>
-    public void Settle(long timers = long.MaxValue, long since = long.MaxValue)
+    /// 250 ms, no dispatcher timer and no Task.Delay of the app's begun since the tick count <paramref name="since"/> is
+    /// (up to 3 s), and no spinner turns on the page in front (as a user waits for it, up to 5 s).</summary>
+    public void Settle(long since = long.MaxValue)
     {
         for (var start = Environment.TickCount64; Environment.TickCount64 - start < 30_000; Thread.Sleep(20))
         {
             var waited = Environment.TickCount64 - start;
             if (_main.Pending == 0 && _requests == 0 && ThreadPool.PendingWorkItemCount == 0
                 && Environment.TickCount64 - Math.Max(_lastRequest, _main.LastWork) > 250
-                && ((Timer.ActiveCount <= timers && !_delays.PendingSince(since) && !AndroidDevice.TimerRunningSince(since)) || waited > 3_000) && (_dialogs.Count > 0 || waited > 5_000 || !Spinning(Page))) return;
+                && ((!_delays.PendingSince(since) && !AndroidDevice.TimerRunningSince(since)) || waited > 3_000) && (_dialogs.Count > 0 || waited > 5_000 || !Spinning(Page))) return;
         }
     }
 
