@@ -127,10 +127,10 @@ public static class NavigationService
             if (SettingsHelper.Instance.IsUserSignedIn())
             {
                 // A signed-in state stored on the device is not trusted on its own; the login is
-                // repeated against the API. A null result or Data below 1 sends the user to the
-                // login root, which signs them out.
+                // repeated against the API. A null result, or Data null (a refused login) or below 1,
+                // sends the user to the login root, which signs them out.
                 var apiCommandResult = await GuideApiClient.LogIn();
-                if (apiCommandResult == null || apiCommandResult.Data < 1)
+                if (apiCommandResult == null || (apiCommandResult.Data ?? 0) < 1)
                 {
                     LogOutAndGoToLogInEmailPage();
                     return;

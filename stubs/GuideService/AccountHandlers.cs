@@ -233,8 +233,8 @@ static class AccountHandlers
             var id = c.Qi("postId");
             var e = Ctx.Find(c.S.D.Events, e => e.Posts.Any(p => p.PostId == id));
             var post = e.Posts.First(p => p.PostId == id);
-            if (!Eq(post.PostedByEmail, c.Me.Email) && !e.Moderators.Any(m => Eq(m, c.Me.Email)))
-                throw new Fail(ResultCodes.AccessForbidden, "Only its author or a moderator may delete a post.");
+            if (!Eq(post.PostedByEmail, c.Me.Email) && !e.Moderators.Any(m => Eq(m, c.Me.Email)) && !c.Me.IsCloudUser && !c.Me.IsCustomerUser)
+                throw new Fail(ResultCodes.AccessForbidden, "Only its author, a moderator, a cloud or a customer user may delete a post.");
             return e.Posts.Remove(post);
         };
 

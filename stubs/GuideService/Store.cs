@@ -144,6 +144,9 @@ public class Store
     {
         D = JsonConvert.DeserializeObject<Data>(File.ReadAllText(dataPath)) ?? new();
         Outbox = outbox;
+        // New ids start past the highest id in the data, so that none repeats one of its own.
+        lastId = Math.Max(lastId, JObject.FromObject(D).Descendants().OfType<JProperty>()
+            .Where(p => p.Name.EndsWith("Id") && p.Value.Type == JTokenType.Integer).Select(p => (int)p.Value).DefaultIfEmpty().Max());
     }
 
     public int NextId() => ++lastId;

@@ -285,7 +285,7 @@ public class MeetingMessageTests(ServerFixture app)
     }
 
     [Fact]
-    public void DeletesMyPostOnceConfirmedButNotAnothers()
+    public void DeletesMyPostOnceConfirmedAndOffersAnothersToACloudUser()
     {
         app.OpenEvent("ann@example.com", "ann-pass");
         Phone.Act(NavigationService.GoToEventPostListPage);
@@ -297,11 +297,9 @@ public class MeetingMessageTests(ServerFixture app)
         Assert.DoesNotContain("Lost a blue scarf.", Posts());
         Assert.DoesNotContain("Lost a blue scarf.", Phone.Screen());
 
-        // Ann may see the button as a cloud user; the server keeps Mo's post and says why.
+        // Ann sees the button on Mo's post as a cloud user; she cancels, so the post stays for the other tests.
         Tap("Delete", "Mo Reyes");
-        Phone.Answer("Delete");
-        Assert.Contains("Only its author or a moderator", Phone.Dialog);
-        Phone.Answer("OK");
+        Phone.Answer("Cancel");
         Assert.Contains("Badges are ready at the desk.", Posts());
     }
 

@@ -54,8 +54,10 @@ public class StartAndAccountTests(ServerFixture app)
         Assert.Equal((typeof(DashboardPage), 1, false), (P.Page.GetType(), SelectedEventHelper.Instance.EventInfo.EventId, SettingsHelper.Instance.HideMyEventsMenuItem));
         Start("cleo@example.com", "cleo-pass", 0);
         Assert.Equal((typeof(MyEventsPage), true), (P.Page.GetType(), SettingsHelper.Instance.HideMyEventsMenuItem));
+        app.Received.Clear();
         Start("ann@example.com", "wrong", 1);
         Assert.Equal((typeof(LogInEmailPage), false, false), (P.Page.GetType(), SettingsHelper.Instance.IsUserSignedIn(), SelectedEventHelper.Instance.IsEventLoaded()));
+        Assert.Equal("/guide/v1/LogIn", app.Received.Last()); // nothing is asked after a refused log-in
     }
 
     [Fact]

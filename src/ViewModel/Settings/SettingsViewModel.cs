@@ -33,8 +33,8 @@ public partial class SettingsViewModel : BaseViewModel
     {
         try
         {
-            await SettingsHelper.Instance.InitializeBarcodeScanners();
             var manager = AppService.GetService<INativeBarcodeScannerManagerService>()?.GetInstance();
+            if (manager != null) await SettingsHelper.Instance.InitializeBarcodeScanners();
             var scanner = manager == null ? null : await manager.GetDefaultBarcodeScanner();
             BarcodeScannerList = scanner == null ? [] : [scanner];
             GetData();
