@@ -60,9 +60,9 @@ public class CheckBoxGroupControl : VerticalStackLayout {
   #region BindableProperties
 
   /// <summary>
-  /// Rebuilding on every ItemsSource change: handlers on old checkboxes are detached and Children
-  /// cleared, but Items and SelectedIndexes are not cleared, so a second source appends after the
-  /// old entries and indexes stop matching Ids.
+  /// Rebuilding on every ItemsSource change: handlers on old checkboxes are detached, Children
+  /// cleared, and Items and SelectedIndexes emptied in place, so indexes match the Ids of the new
+  /// source.
   /// </summary>
   private static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(
       "ItemsSource", typeof(IEnumerable<string>), typeof(CheckBoxGroupControl), null, BindingMode.OneWay, null,
@@ -78,6 +78,9 @@ public class CheckBoxGroupControl : VerticalStackLayout {
         foreach (var item in control.Items) {
           item.CheckedChanged -= control.OnCheckedChanged;
         }
+
+        control.Items.Clear();
+        control.SelectedIndexes?.Clear();
 
         // Clearing Children also drops any "other" label and entry added by HasOther, so HasOther
         // must be set after ItemsSource to stay visible.
