@@ -23,7 +23,7 @@ namespace EvdeTo.Controls.DataFormElements
                 // The starting date comes from the stored value first, then the default, then
                 // today. Whatever is shown is written back at once, so Value is never left empty
                 // once the picker is built.
-                var calendarPicker = new DatePicker { Date = DateTime.Parse(FormElement.Value ?? FormElement.DefaultValue ?? DateTime.Now.ToString(CultureInfo.InvariantCulture)), TextColor = ResourceHelper.Get<Color>("FieldValueColor"), VerticalOptions = LayoutOptions.Start };
+                var calendarPicker = new DatePicker { Date = DateTime.Parse(FormElement.Value ?? FormElement.DefaultValue ?? DateTime.Now.ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture), TextColor = ResourceHelper.Get<Color>("FieldValueColor"), VerticalOptions = LayoutOptions.Start };
                 // The invariant "d" format gives month/day/year, for example 03/15/2025.
                 FormElement.Value = calendarPicker.Date?.ToString("d", CultureInfo.InvariantCulture);
                 calendarPicker.DateSelected += (_, e) =>
