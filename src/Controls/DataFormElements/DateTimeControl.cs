@@ -23,7 +23,7 @@ namespace EvdeTo.Controls.DataFormElements
 
             var calendarPicker = new DatePicker
             {
-                Date = DateTime.Parse(FormElement.Value ?? FormElement.DefaultValue ?? DateTime.Now.ToString(CultureInfo.InvariantCulture)),
+                Date = DateTime.Parse(FormElement.Value ?? FormElement.DefaultValue ?? DateTime.Now.ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture),
                 TextColor = ResourceHelper.Get<Color>("FieldValueColor"),
                 VerticalOptions = LayoutOptions.Start,
                 HorizontalOptions = LayoutOptions.Start
