@@ -25,11 +25,16 @@ namespace EvdeTo.Controls.DataFormElements
                 };
                 foreach (var item in FormElement.Items)
                     picker.Items.Add(item);
-                // A default is preselected only when it exactly matches an item; otherwise nothing
-                // is selected and Value is left as it was.
-                var defaultIndex = FormElement.Items.FindIndex(a => a == FormElement.DefaultValue);
+                // A stored value, or else the default, is preselected only when it exactly matches an
+                // item; otherwise nothing is selected and Value is left as it was.
+                var defaultIndex = FormElement.Items.FindIndex(a => Equals(a, FormElement.Value));
+                if (defaultIndex < 0)
+                    defaultIndex = FormElement.Items.FindIndex(a => a == FormElement.DefaultValue);
                 if (defaultIndex > -1)
+                {
                     picker.SelectedIndex = defaultIndex;
+                    FormElement.Value = FormElement.Items[defaultIndex];
+                }
                 // The selected index is assumed to be a valid index into Items; a value of -1
                 // would throw, and that is caught and logged by nothing here.
                 picker.SelectedIndexChanged += (sender, _) => {
