@@ -62,7 +62,7 @@ public class SingleCheckBoxControl : DataFormElementControl<MobileSingleCheckbox
             {
                 Caption = FormElement.Caption,
                 Style = ResourceHelper.Get<Style>("FieldValueCheckboxStyle"),
-                Checked = FormElement.DefaultValue == "Yes",
+                Checked = (FormElement.Value ?? FormElement.DefaultValue) == "Yes",
             };
             customCheckBox.CheckedChanged += OnCheckedChanged;
         
@@ -82,7 +82,7 @@ public class SingleCheckBoxControl : DataFormElementControl<MobileSingleCheckbox
                 ControlStackLayout.Children.Add(fieldDescLabel);
             }
             // The error label starts visible only if the field already has errors; later changes
-            // update only its text.
+            // update its text and visibility.
             var errorLabel = new Label { Text = FormElement.ValidationErrors, Style = ResourceHelper.Get<Style>("FieldValidationErrorLabelStyle"), IsVisible = FormElement.HasValidationErrors };
             ErrorLabel = errorLabel;
             ControlStackLayout.Children.Add(ErrorLabel);
@@ -139,6 +139,7 @@ public class SingleCheckBoxControl : DataFormElementControl<MobileSingleCheckbox
             if (e.PropertyName == nameof(FormElement.ValidationErrors))
             {
                 ErrorLabel.Text = FormElement.ValidationErrors;
+                ErrorLabel.IsVisible = FormElement.HasValidationErrors;
             }
         }
         catch (Exception exception)
