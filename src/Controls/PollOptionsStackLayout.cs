@@ -68,6 +68,8 @@ public class PollOptionsStackLayout : StackLayout
     {
         try
         {
+            Children.Clear();
+
             // A null source adds no rows.
             if (ItemsSource == null)
                 return;
