@@ -39,6 +39,7 @@ namespace EvdeTo.Controls.RadioButton
                        control.Items ??= new();
                        foreach (CustomRadioButton button in control.Items)
                            button.CheckedChanged -= control.OnCheckedChanged;
+                       control.Items.Clear();
                        control.Children.Clear();
                        // Button ids run from 0 in source order, so an id is also the option's
                        // index in ItemsSource; SelectedIndex and the "Other" id depend on this.
