@@ -67,9 +67,9 @@ namespace EvdeTo.Controls
                 }
             };
 
-            // Grid spans here are ordered column, row, span count, so this places the photo in
+            // Grid spans here are ordered row, column, row span, so this places the photo in
             // column 0 and lets it cover the upper three rows.
-            grid.AddWithSpan(photoImage,0, 1,3);
+            grid.AddWithSpan(photoImage,0, 0,3);
 
             var nameLabel = new Label
             {
