@@ -123,7 +123,11 @@ public class RatingControlHandler : ViewHandler<Controls.RatingControl, LinearLa
             // Value is written first, so an index below zero still sets Value to index + 1 before
             // the early return.
             VirtualView.SetValue(Controls.RatingControl.ValueProperty, tag + 1);
-            if (tag < 0) return;
+            if (tag < 0)
+            {
+                UnFillStars(-1);
+                return;
+            }
             // A star that is already filled means lowering the rating, so the stars after it are
             // cleared; otherwise every star up to it is filled.
             if (_startState[tag])
