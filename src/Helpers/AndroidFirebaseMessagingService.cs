@@ -22,7 +22,7 @@ namespace EvdeTo.Helpers
         private const string MessageField = "message";
 
         // This is the foreground activity, not the service, so it is null when no activity is
-        // shown; notification building then fails and only logs.
+        // shown; notification building then uses the application context.
         private static Context CurrentContext
         {
             get
@@ -89,10 +89,10 @@ namespace EvdeTo.Helpers
                 }
                 const int requestCode = 0;
 
-                // With a fixed request code and no Update flag, an existing matching PendingIntent
-                // is reused, so its extras may be from an earlier message. Immutable is required
+                // With a fixed request code, the Update flag replaces the extras of an existing
+                // matching PendingIntent with this message's data. Immutable is required
                 // on newer Android versions.
-                var pendingIntent = PendingIntent.GetActivity(this, requestCode, intent, PendingIntentFlags.Immutable);
+                var pendingIntent = PendingIntent.GetActivity(this, requestCode, intent, PendingIntentFlags.Immutable | PendingIntentFlags.UpdateCurrent);
 
                 if (pendingIntent == null)
                 {
@@ -116,7 +116,8 @@ namespace EvdeTo.Helpers
                     return;
                 }
 
-                var notificationManager = NotificationManager.FromContext(CurrentContext);
+                var context = CurrentContext ?? Android.App.Application.Context;
+                var notificationManager = NotificationManager.FromContext(context);
 
                 if (notificationManager == null)
                 {
@@ -125,7 +126,7 @@ namespace EvdeTo.Helpers
 
                 CreateChannelIfNotExists(notificationManager);
 
-                var notificationBuilder = new Notification.Builder(CurrentContext, ChannelId)
+                var notificationBuilder = new Notification.Builder(context, ChannelId)
                     .SetChannelId(ChannelId)
                     .SetContentTitle(NotificationTitle)
                     .SetContentText(messageBody)

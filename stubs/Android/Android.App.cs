@@ -183,6 +183,8 @@ namespace Android.App
     {
         internal static Application? Instance { get; private set; }
 
+        public static Context Context => Instance!;
+
         protected Application(IntPtr javaReference, JniHandleOwnership transfer) => Instance = this;
 
         public virtual void OnCreate()
