@@ -820,7 +820,7 @@ namespace EvdeTo.Helpers
                 // weekday for the past few days, then month and day, with the year added only for
                 // earlier years. Formats follow Strings.Culture, so the labels match the app's
                 // chosen language rather than the device culture.
-                if (DateTime.Today.Day == viewModel.LatestMessageDateTime.Day)
+                if (DateTime.Today == viewModel.LatestMessageDateTime.Date)
                 {
                     viewModel.LastMessageDateTimeToDisplay = viewModel.LatestMessageDateTime.ToString("t", Strings.Culture);
 
