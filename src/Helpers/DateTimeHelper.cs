@@ -113,8 +113,7 @@ namespace EvdeTo.Helpers
 
         /// <summary>
         /// dateFormatString gets the time pattern appended unless dateOnly, so pass a date-only
-        /// pattern; the default already holds a time and would repeat it, for example "MMM dd, yyyy
-        /// h:mm tt h:mm tt".
+        /// pattern; the default already holds a time and is used as given.
         /// </summary>
         public static string FormatDateTimeForExport(DateTime? utcDateTime, string timeZoneId, string language, string dateFormatString = DefaultCSharpDateTimeFormat, bool includeTimeZone = false, bool dateOnly = false)
         {
@@ -133,7 +132,7 @@ namespace EvdeTo.Helpers
                 return string.Empty;
 
             // Append time only if datetime
-            if (!dateOnly)
+            if (!dateOnly && dateFormatString != DefaultCSharpDateTimeFormat)
                 dateFormatString += " " + DefaultCSharpTimeFormat;
 
             if (!includeTimeZone)
