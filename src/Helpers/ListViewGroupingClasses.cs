@@ -60,13 +60,13 @@ namespace EvdeTo.Helpers
         {
             try
             {
-                Items.Clear();
+                Clear();
                 if (Expanded)
                 {
                     // The stored sequence is enumerated again on every expand, so a lazy sequence
                     // is re-evaluated each time.
                     foreach (var item in _items)
-                        Items.Add(item);
+                        Add(item);
                 }
             }
             catch (Exception ex)
