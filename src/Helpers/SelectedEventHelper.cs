@@ -554,12 +554,14 @@ namespace EvdeTo.Helpers
                 {
                     ApiCommandResult<RegisteredSessionsForAttendeeModel> registeredSessionsResponse = GuideApiClient.GetRegisteredSessionsForAttendee();
 
-                    // If this second call fails, the whole load fails and both lists are left
-                    // empty but non-null. LastFetchResultCode carries the registered-sessions
-                    // result code.
+                    // If this second call fails, the whole load fails and both lists are reset
+                    // to null so the next read retries. LastFetchResultCode carries the
+                    // registered-sessions result code.
                     if (registeredSessionsResponse?.Data == null || registeredSessionsResponse.ResultCode != ResultCodes.Success)
                     {
                         LastFetchResultCode = registeredSessionsResponse?.ResultCode ?? ResultCodes.Error;
+                        SessionList = null;
+                        AllowedSessionList = null;
                         return false;
                     }
 
