@@ -36,10 +36,9 @@ namespace EvdeTo.Helpers
 
                 var target = (Element)element;
 
-                // X is offset by the top margin and Y by the left margin; the axes are crossed, so
-                // results differ from true positions whenever these margins differ.
-                var x = (element.X + element.Margin.Top);
-                var y = (element.Y + element.Margin.Left);
+                // X is offset by the left margin and Y by the top margin.
+                var x = (element.X + element.Margin.Left);
+                var y = (element.Y + element.Margin.Top);
 
                 // Walks to the root; non-View parents such as a Page add nothing.
                 while (target.Parent != null)
@@ -48,8 +47,8 @@ namespace EvdeTo.Helpers
 
                     if (target is View parent)
                     {
-                        x += (parent.X + parent.Margin.Top);
-                        y += (parent.Y + parent.Margin.Left);
+                        x += (parent.X + parent.Margin.Left);
+                        y += (parent.Y + parent.Margin.Top);
                     }
                 }
 
