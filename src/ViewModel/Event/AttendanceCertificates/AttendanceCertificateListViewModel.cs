@@ -52,6 +52,8 @@ public partial class AttendanceCertificateListViewModel : BaseViewModel
             IsBusy = true;
             App.AppDispatcher.DispatchAsync(async () =>
             {
+                try
+                {
                 var result = await GuideApiClient.GetAttendanceCertificatesForRegistrant();
                 if (result?.Data == null || result.ResultCode != ResultCodes.Ok)
                 {
@@ -87,14 +89,20 @@ public partial class AttendanceCertificateListViewModel : BaseViewModel
                 }
 
                 SessionAttendanceCertificates = new ObservableCollection<AttendanceCertificateListItemModel>(sessionCertificates);
+                }
+                catch (Exception ex)
+                {
+                    ex.LogException();
+                }
+                finally
+                {
+                    IsBusy = false;
+                }
             });
         }
         catch (Exception ex)
         {
             ex.LogException();
-        }
-        finally
-        {
             IsBusy = false;
         }
     }
