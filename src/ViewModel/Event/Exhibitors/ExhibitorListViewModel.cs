@@ -233,7 +233,7 @@ public partial class ExhibitorListViewModel : BaseViewModel
             // empty filter keeps every visible exhibitor.
             var filteredExhibitorList = string.IsNullOrEmpty(FilterText)
                 ? new List<EventExhibitorSummaryViewModel>(_unfilteredExhibitorList)
-                : new List<EventExhibitorSummaryViewModel>(_unfilteredExhibitorList.Where(x => x.ExhibitorName.Contains(FilterText, StringComparison.CurrentCultureIgnoreCase)));
+                : new List<EventExhibitorSummaryViewModel>(_unfilteredExhibitorList.Where(x => x.ExhibitorName?.Contains(FilterText, StringComparison.CurrentCultureIgnoreCase) == true));
 
             if (IsFavoriteFilterApplied)
             {
