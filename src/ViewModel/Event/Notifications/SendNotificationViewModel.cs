@@ -140,6 +140,7 @@ public partial class SendNotificationViewModel : BaseViewModel
 				else
 				{
 					SendFailedMessage = errorMessage;
+					OnPropertyChanged("SendFailedMessage");
 				}
 				return;
 			}
