@@ -104,8 +104,15 @@ public class PollQuestionSurveyTests(ServerFixture app)
 
         Tap("Which buoy colour?");
         Type("Which buoy colours?");
+        // Renaming an option changes that option alone, not another that holds its text.
+        Tap("(Label)", "answer2");
+        app.Phone.Answer("Blue sky");
+        Tap("(Label)", "Blue");
+        app.Phone.Answer("Navy");
         Tap("Save");
-        Assert.Equal("Which buoy colours?", GuideApiClient.GetPollDetailForModerator(poll.PollId)!.Data.Question);
+        detail = GuideApiClient.GetPollDetailForModerator(poll.PollId)!.Data;
+        Assert.Equal("Which buoy colours?", detail.Question);
+        Assert.Equal(["Red", "Navy", "Blue sky"], detail.Items);
 
         Tap("Which buoy colours?");
         Tap("DELETE");

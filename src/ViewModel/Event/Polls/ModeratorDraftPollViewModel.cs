@@ -205,10 +205,9 @@ public partial class ModeratorDraftPollViewModel : BaseViewModel
     {
         try
         {
-            // Replace works on substrings, not whole values: renaming "Red" to "Blue" also turns
-            // "Red wine" into "Blue wine". A new collection is assigned, which fires
-            // OnAnswerOptionsChanged as well.
-            AnswerOptions = new ObservableCollection<string>(AnswerOptions.Select(o => o.Replace(initialValue, newValue)));
+            // Only whole values are replaced: renaming "Red" to "Blue" leaves "Red wine" as it is.
+            // A new collection is assigned, which fires OnAnswerOptionsChanged as well.
+            AnswerOptions = new ObservableCollection<string>(AnswerOptions.Select(o => o == initialValue ? newValue : o));
             UpdateDefaultAnswerOptions();
             OnPropertyChanged(nameof(AnswerOptions));
         }
