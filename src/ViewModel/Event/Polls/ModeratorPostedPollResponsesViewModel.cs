@@ -133,10 +133,10 @@ public partial class ModeratorPostedPollResponsesViewModel: BaseViewModel
     }
     private void GetPollResults()
     {
-        // This is queued on the UI dispatcher because the timer's Elapsed event fires on a
-        // thread-pool thread, and the bound properties and the collection must change on the UI
+        // The request runs on a background thread, and the results are applied on the UI
+        // dispatcher because the bound properties and the collection must change on the UI
         // thread.
-        App.AppDispatcher.Dispatch(() =>
+        Task.Run(() =>
         {
             try
             {
@@ -146,17 +146,27 @@ public partial class ModeratorPostedPollResponsesViewModel: BaseViewModel
                 if (pollResponses == null || pollResponses.ResultCode == Jolly.Eventleaf.Api.Models.ResultCodes.ServiceOffline)
                     return;
 
-                var responsesData = pollResponses.Data;
+                App.AppDispatcher.Dispatch(() =>
+                {
+                    try
+                    {
+                        var responsesData = pollResponses.Data;
 
-                DataFetchResultCode = pollResponses.ResultCode;
-                // Any non-success code or missing counts also leaves the previous results in
-                // place. The code is still stored so the last outcome is kept.
-                if (DataFetchResultCode != Jolly.Eventleaf.Api.Models.ResultCodes.Success || responsesData?.ResponsesCounts == null)
-                    return;
+                        DataFetchResultCode = pollResponses.ResultCode;
+                        // Any non-success code or missing counts also leaves the previous results in
+                        // place. The code is still stored so the last outcome is kept.
+                        if (DataFetchResultCode != Jolly.Eventleaf.Api.Models.ResultCodes.Success || responsesData?.ResponsesCounts == null)
+                            return;
 
-                ResponsesCount = responsesData.TotalCountOfAllResponses;
-                PollResponses = responsesData.ResponsesCounts;
-                DisplayPollResults();
+                        ResponsesCount = responsesData.TotalCountOfAllResponses;
+                        PollResponses = responsesData.ResponsesCounts;
+                        DisplayPollResults();
+                    }
+                    catch (Exception ex)
+                    {
+                        Helpers.Extensions.ExceptionExtension.LogException(ex);
+                    }
+                });
             }
             catch (Exception ex)
             {
