@@ -121,7 +121,10 @@ public partial class PollDetailViewModel : BaseViewModel
 
                     // This removes the separator left in front of the first choice, so an empty
                     // selection yields an empty string.
-                    result = result.Trim("*!*".ToCharArray());
+                    if (result.StartsWith("*!*", StringComparison.Ordinal))
+                    {
+                        result = result.Substring(3);
+                    }
                     return result;
                 }
                 case QuestionType.Polling:
