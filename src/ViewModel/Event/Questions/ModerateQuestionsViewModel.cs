@@ -224,6 +224,7 @@ public partial class ModerateQuestionsViewModel : BaseViewModel
                 IsRefreshing = true;
 
                 ResultCodes? dataFetchResultCode = null;
+                bool? isQAndAEnabled = null;
 
                 // Both lists are cleared before the fetch, so any failure, null data or empty
                 // question set leaves the screen showing an empty list rather than stale
@@ -250,7 +251,7 @@ public partial class ModerateQuestionsViewModel : BaseViewModel
                     // because dataFetchResultCode is already Success.
                     if (sessionResult.Data == null) return;
 
-                    IsQAndAOpen = sessionResult.Data.IsQAndAEnabled;
+                    isQAndAEnabled = sessionResult.Data.IsQAndAEnabled;
 
                     // With no questions, AllQuestionsList stays as the empty collection set above.
                     if (sessionResult.Data.QuestionsForSession.Any())
@@ -272,6 +273,9 @@ public partial class ModerateQuestionsViewModel : BaseViewModel
                                 questions.OrderBy(x => x.QuestionId));
                     }
                 });
+
+                if (isQAndAEnabled.HasValue)
+                    IsQAndAOpen = isQAndAEnabled.Value;
 
                 if (dataFetchResultCode.HasValue && dataFetchResultCode != ResultCodes.Success)
                     GeneralErrorApiResultHandle(dataFetchResultCode);
