@@ -81,10 +81,8 @@ namespace EvdeTo.ViewModel.Event.Sessions
                     ShowActionSuccessfulMessage = true;
 
                     // The success message stays up for 2000 ms before ClosePopup is raised.
-                    await Task.Delay(2000).ContinueWith(_ =>
-                    {
-                        ClosePopup?.Invoke();
-                    });
+                    await Task.Delay(2000);
+                    ClosePopup?.Invoke();
                 }
                 catch(Exception ex)
                 {
