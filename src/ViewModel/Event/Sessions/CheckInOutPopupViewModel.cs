@@ -168,11 +168,9 @@ namespace EvdeTo.ViewModel.Event.Sessions
 
                     // After 2 seconds of the success message, the session is reloaded before the
                     // popup closes.
-                    await Task.Delay(2000).ContinueWith(_ =>
-                    {
-                        ReloadSession?.Invoke();
-                        ClosePopup?.Invoke();
-                    });
+                    await Task.Delay(2000);
+                    ReloadSession?.Invoke();
+                    ClosePopup?.Invoke();
                 }
                 catch (Exception ex)
                 {
@@ -241,11 +239,9 @@ namespace EvdeTo.ViewModel.Event.Sessions
 
                     ShowActionSuccessfulMessage = true;
 
-                    await Task.Delay(2000).ContinueWith(_ =>
-                    {
-                        ReloadSession?.Invoke();
-                        ClosePopup?.Invoke();
-                    });
+                    await Task.Delay(2000);
+                    ReloadSession?.Invoke();
+                    ClosePopup?.Invoke();
                 }
                 catch (Exception ex)
                 {
