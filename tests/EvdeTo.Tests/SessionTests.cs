@@ -105,6 +105,12 @@ public class SessionTests(ServerFixture app)
         Assert.Contains("Sensor lab workshop", screen);
         Assert.Contains("Opening keynote", screen);
         Assert.DoesNotContain("Allowed", screen);
+
+        // Cleo isn't registered for the event: "My agenda" tells her why it is empty.
+        Agenda("cleo@example.com", "cleo-pass");
+        Tap("All sessions");
+        Assert.DoesNotContain("You must be registered for this event to access your agenda.", app.Phone.Screen());
+        Assert.Contains("You must be registered for this event to access your agenda.", Filter("My agenda", "APPLY"));
     }
 
     [Fact]

@@ -193,6 +193,7 @@ public partial class SessionListViewModel : BaseViewModel
         {
             _selectedSessionType = sessionType;
             SelectedEventHelper.Instance.SessionListFilterSessionType = sessionType;
+            OnPropertyChanged(nameof(ShowMustBeRegisteredUserMessage));
             _selectedFavoriteType = favoriteType;
             SelectedEventHelper.Instance.SessionListFilterFavoriteType = favoriteType;
             _selectedTag = tag;
@@ -226,6 +227,7 @@ public partial class SessionListViewModel : BaseViewModel
             // field is set to All. The summary compares against the event default.
             SelectedEventHelper.Instance.SessionListFilterFavoriteType = SelectedEventHelper.Instance.DefaultSessionListFilterFavoriteType;
             SelectedEventHelper.Instance.SessionListFilterSessionType = SessionTypes.All;
+            OnPropertyChanged(nameof(ShowMustBeRegisteredUserMessage));
             IsFilterApplied = false;
             // Unlike ApplyPopupFilter, this does not reset the page count, so LoadMore returns
             // early when the count already covers the unfiltered list.
@@ -395,7 +397,7 @@ public partial class SessionListViewModel : BaseViewModel
 
             // Update sessionList showing in My Agenda as well.
             var sessionInMyAgenda =
-                SelectedEventHelper.Instance.AllowedSessionList.FirstOrDefault(m =>
+                SelectedEventHelper.Instance.AllowedSessionList?.FirstOrDefault(m =>
                     m.EventSessionId == sessionId);
 
             if (sessionInMyAgenda != null)
