@@ -238,13 +238,15 @@ public partial class AttendeeSelectionPopupViewModel : BaseViewModel
             // on GroupLabel already happened in GetData.
             List<AttendeeListItemViewModelGroup> attendeeGroupsToLoad = SelectedEventHelper.Instance.EventInfo.SortAttendeesByFirstNameLastName ?
                                 attendeeBatchToLoad
-                               .OrderBy(attendee => attendee.FirstName)
+                               .OrderBy(attendee => attendee.GroupLabel)
+                               .ThenBy(attendee => attendee.FirstName)
                                .ThenBy(attendee => attendee.LastName)
                                .GroupBy(attendee => attendee.GroupLabel)
                                .Select(attendeeGroup => new AttendeeListItemViewModelGroup(attendeeGroup.Key, attendeeGroup))
                                .ToList()
                                : attendeeBatchToLoad
-                               .OrderBy(attendee => attendee.LastName)
+                               .OrderBy(attendee => attendee.GroupLabel)
+                               .ThenBy(attendee => attendee.LastName)
                                .ThenBy(attendee => attendee.FirstName)
                                .GroupBy(attendee => attendee.GroupLabel)
                                .Select(attendeeGroup => new AttendeeListItemViewModelGroup(attendeeGroup.Key, attendeeGroup))
