@@ -284,7 +284,7 @@ public partial class SpeakerListViewModel : BaseViewModel
             var expandedFilteredSpeakerList = string.IsNullOrEmpty(FilterText)
                 ? new List<EventSpeakerSummaryViewModel>(_unfilteredSpeakerList)
                 : new List<EventSpeakerSummaryViewModel>(_unfilteredSpeakerList.Where(x =>
-                    x.Name.ToLower().Contains(FilterText.ToLower())));
+                    x.Name != null && x.Name.ToLower().Contains(FilterText.ToLower())));
 
             if (IsFavoriteFilterApplied)
             {
