@@ -215,7 +215,7 @@ public partial class ExhibitorPage : BaseContentPage
             // Hides the summary document and sorts the rest by name. A new list is built each time
             // rather than changing the bound collection in place.
             DocumentCollection.ItemsSource = ViewModel.Documents
-                .Where(x => x.LocalPath != SummaryName)
+                .Where(x => x.DocumentName != SummaryName)
                 .OrderBy(x => x.DocumentName)
                 .ToList();
         }
@@ -454,9 +454,9 @@ public partial class ExhibitorPage : BaseContentPage
         var tabs = avail.Select(x => x.Parameter ?? App.GetService<IDataService>().Configuration.Sections.Find(y => y.Name == x.ConfigSectionName)?.LabelText).ToArray();
         
         var result = await DisplayActionSheet(Strings.CONTENT, Strings.Cancel, null, tabs);
-        // Compares the chosen text to Parameter or ConfigSectionName, not to the displayed label
-        // text. Cancel or no match gives -1 and nothing happens.
-        var row = avail.ToList().FindIndex(x => x.Parameter == result || x.ConfigSectionName == result);
+        // Compares the chosen text to the displayed tab labels. Cancel or no match gives -1 and
+        // nothing happens.
+        var row = result == null ? -1 : Array.IndexOf(tabs, result);
         var section = ViewModel.GetMatchedSection(_exhibitor.Id);
         
         if (section != null && row >= 0)
