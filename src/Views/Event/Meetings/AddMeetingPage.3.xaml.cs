@@ -237,11 +237,10 @@ public partial class AddMeetingPage
             return;
         }
 
-        // A start time of 00:00 that the user explicitly chose clears the error instead of failing
-        // the 08:00 lower bound.
+        // A start time of 00:00 that the user explicitly chose fails the 08:00 lower bound.
         if (time == default)
         {
-            m.StartTimeValidationError = null;
+            m.StartTimeValidationError = $"{LocalizationResourceManager.Instance.GetValue("InvalidTime")} {new TimeSpan(8, 0, 0):hh\\:mm}";
         }
         else if (time < new TimeSpan(8, 0, 0))
             m.StartTimeValidationError = $"{LocalizationResourceManager.Instance.GetValue("InvalidTime")} {new TimeSpan(8, 0, 0):hh\\:mm}";
