@@ -12,7 +12,7 @@ public partial class SessionListPage : BaseContentPage
 {
     private async void OnFavoriteTappedCommand(object? sender, EventArgs e)
     {
-        if ((BindingContext as SessionListItemViewModel) is { } sessionViewModel)
+        if (((sender as BindableObject)?.BindingContext as SessionListItemViewModel) is { } sessionViewModel)
         {
             ImageButton button = (ImageButton)sender!;
 
