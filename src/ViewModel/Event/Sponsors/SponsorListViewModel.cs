@@ -202,7 +202,7 @@ public partial class SponsorListViewModel : BaseViewModel
 
             var filteredList = string.IsNullOrEmpty(FilterText) 
                                     ? new List<EventSponsorSummaryViewModel>(_unfilteredSponsorList) 
-                                    : new List<EventSponsorSummaryViewModel>(_unfilteredSponsorList.Where(x => x.Name.ToLower().Contains(FilterText.ToLower())));
+                                    : new List<EventSponsorSummaryViewModel>(_unfilteredSponsorList.Where(x => x.Name != null && x.Name.ToLower().Contains(FilterText.ToLower())));
             
             // Nothing is left to page in, so a further scroll request adds nothing.
             if (_numListItemsLoaded >= filteredList.Count) return;
