@@ -178,8 +178,8 @@ namespace EvdeTo.ViewModel.Event.AttendeeList
                 // Sorts within the page and groups it by GroupLabel. A label seen on an earlier
                 // page appends to that group instead of creating a duplicate header.
                 foreach (var groupToLoad in SelectedEventHelper.Instance.EventInfo.SortAttendeesByFirstNameLastName ?
-                    itemsToLoad.OrderBy(attendee => attendee.FirstName).ThenBy(attendee => attendee.LastName).GroupBy(attendee => attendee.GroupLabel).Select(attendeeGroup => new AttendeeListItemViewModelGroup(attendeeGroup.Key, attendeeGroup)).ToList() :
-                    itemsToLoad.OrderBy(attendee => attendee.LastName).ThenBy(attendee => attendee.FirstName).GroupBy(attendee => attendee.GroupLabel).Select(attendeeGroup => new AttendeeListItemViewModelGroup(attendeeGroup.Key, attendeeGroup)).ToList())
+                    itemsToLoad.OrderBy(attendee => attendee.GroupLabel).ThenBy(attendee => attendee.FirstName).ThenBy(attendee => attendee.LastName).GroupBy(attendee => attendee.GroupLabel).Select(attendeeGroup => new AttendeeListItemViewModelGroup(attendeeGroup.Key, attendeeGroup)).ToList() :
+                    itemsToLoad.OrderBy(attendee => attendee.GroupLabel).ThenBy(attendee => attendee.LastName).ThenBy(attendee => attendee.FirstName).GroupBy(attendee => attendee.GroupLabel).Select(attendeeGroup => new AttendeeListItemViewModelGroup(attendeeGroup.Key, attendeeGroup)).ToList())
                 {
                     AttendeeListItemViewModelGroup exsitingGroup = GroupedAttendeeList.FirstOrDefault(eg => eg.Key == groupToLoad.Key);
                     if (exsitingGroup == null)

@@ -163,8 +163,8 @@ public sealed partial class ContactListViewModel : BaseViewModel
             // of the list or merge into a group with the same key, so group order follows the
             // first page that held that key.
             var groupSortedCapturedContacts = SelectedEventHelper.Instance.EventInfo.SortAttendeesByFirstNameLastName
-               ? itemsToAdd.OrderBy(attendee => attendee.FirstName).ThenBy(attendee => attendee.LastName).GroupBy(attendee => attendee.GroupLabel).Select(attendeeGroup => new ContactListItemViewModelGroup(attendeeGroup.Key, attendeeGroup)).ToList()
-               : itemsToAdd.OrderBy(attendee => attendee.LastName).ThenBy(attendee => attendee.FirstName).GroupBy(attendee => attendee.GroupLabel).Select(attendeeGroup => new ContactListItemViewModelGroup(attendeeGroup.Key, attendeeGroup)).ToList();
+               ? itemsToAdd.OrderBy(attendee => attendee.GroupLabel).ThenBy(attendee => attendee.FirstName).ThenBy(attendee => attendee.LastName).GroupBy(attendee => attendee.GroupLabel).Select(attendeeGroup => new ContactListItemViewModelGroup(attendeeGroup.Key, attendeeGroup)).ToList()
+               : itemsToAdd.OrderBy(attendee => attendee.GroupLabel).ThenBy(attendee => attendee.LastName).ThenBy(attendee => attendee.FirstName).GroupBy(attendee => attendee.GroupLabel).Select(attendeeGroup => new ContactListItemViewModelGroup(attendeeGroup.Key, attendeeGroup)).ToList();
 
             // Append new letter-group items, but avoid rebuilding the entire list if we don't need to
             foreach (var groupToLoad in groupSortedCapturedContacts)
