@@ -6,7 +6,7 @@ namespace EvdeTo.Views.Event.Meetings;
 
 public partial class MeetingDetailsPage
 {
-    private sealed partial class gq
+    private sealed partial class AttendeeRowTemplate
     {
         internal MeetingDetailsPage root = null!;
 

@@ -217,7 +217,7 @@ namespace EvdeTo.Views.Event.Meetings
             var attendeesList = new CollectionView();
             Grid.SetRow(attendeesList, 2);
             attendeesList.SetBinding(ItemsView.ItemsSourceProperty, new Binding("MeetingAttendees"));
-            attendeesList.ItemTemplate = new DataTemplate(new gq { root = this }.LoadDataTemplate);
+            attendeesList.ItemTemplate = new DataTemplate(new AttendeeRowTemplate { root = this }.LoadDataTemplate);
 
             var participantsGrid = new Grid
             {

@@ -167,7 +167,7 @@ public partial class ModeratorDraftPollPage : BaseContentPage
         };
         answerOptionsList.SetBinding(BindableLayout.ItemsSourceProperty, new Binding(nameof(ModeratorDraftPollViewModel.AnswerOptions)));
         answerOptionsList.SetBinding(IsVisibleProperty, new Binding(nameof(ModeratorDraftPollViewModel.AnswerOptions), converter: (IValueConverter)FindResource("EmptyListVisibilityConverter")));
-        BindableLayout.SetItemTemplate(answerOptionsList, new DataTemplate(new fj { root = this }.LoadDataTemplate));
+        BindableLayout.SetItemTemplate(answerOptionsList, new DataTemplate(new AnswerOptionRowTemplate { root = this }.LoadDataTemplate));
         answerOptionsSection.Children.Add(answerOptionsList);
 
         var addOptionBorder = new Border

@@ -6,7 +6,7 @@ namespace EvdeTo.Views.Event.Polls;
 
 public partial class ModeratorDraftPollPage : global::EvdeTo.Views.Shared.BaseContentPage
 {
-    private sealed partial class fj
+    private sealed partial class AnswerOptionRowTemplate
     {
         internal ModeratorDraftPollPage root = null!;
 

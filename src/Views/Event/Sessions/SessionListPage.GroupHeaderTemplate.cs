@@ -6,7 +6,7 @@ using Microsoft.Maui.Controls;
 
 public partial class SessionListPage : BaseContentPage
 {
-    private sealed partial class dw
+    private sealed partial class DayHeaderTemplate
     {
         internal object LoadDataTemplate()
         {

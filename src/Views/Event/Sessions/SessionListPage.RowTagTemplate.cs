@@ -6,9 +6,9 @@ namespace EvdeTo.Views.Event.Sessions;
 
 public partial class SessionListPage : BaseContentPage
 {
-    private sealed partial class dx
+    private sealed partial class SessionRowTemplate
     {
-        internal sealed partial class dy
+        internal sealed partial class TagTemplate
         {
             internal object LoadDataTemplate()
             {

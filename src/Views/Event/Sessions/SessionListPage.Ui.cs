@@ -9,19 +9,19 @@ public partial class SessionListPage : BaseContentPage
 {
     private CollectionView ListViewDaySessions = null!;
 
-    private sealed partial class dx
+    private sealed partial class SessionRowTemplate
     {
         internal SessionListPage root = null!;
         internal object[]? parentValues;
 
-        internal sealed partial class dy
+        internal sealed partial class TagTemplate
         {
             internal SessionListPage root = null!;
             internal object[]? parentValues;
         }
     }
 
-    private sealed partial class dw
+    private sealed partial class DayHeaderTemplate
     {
         internal SessionListPage root = null!;
     }
@@ -92,14 +92,14 @@ public partial class SessionListPage : BaseContentPage
         dayNavigation.Add(selectedDate, 1);
         dayNavigation.Add(CreateDayButton(Strings.Next, "NextSessionCommand", "IsNextEnabled"), 2);
 
-        var sessionRow = new DataTemplate(new dx { root = this }.LoadDataTemplate);
+        var sessionRow = new DataTemplate(new SessionRowTemplate { root = this }.LoadDataTemplate);
         ListViewDaySessions = new CollectionView { ItemTemplate = sessionRow, EmptyView = Strings.NoResultFound };
         ListViewDaySessions.SetBinding(IsVisibleProperty, new Binding("IsListViewDisplayed", converter: GetResource<IValueConverter>("InverseBoolConverter")));
         ListViewDaySessions.SetBinding(ItemsView.ItemsSourceProperty, new Binding("SessionListForSelectedDate"));
         var allSessions = new CollectionView
         {
             IsGrouped = true,
-            GroupHeaderTemplate = new DataTemplate(new dw { root = this }.LoadDataTemplate),
+            GroupHeaderTemplate = new DataTemplate(new DayHeaderTemplate { root = this }.LoadDataTemplate),
             ItemTemplate = sessionRow,
             RemainingItemsThreshold = 5,
             EmptyView = Strings.NoResultFound

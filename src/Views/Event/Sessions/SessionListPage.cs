@@ -8,7 +8,7 @@ namespace EvdeTo.Views.Event.Sessions;
 
 public partial class SessionListPage
 {
-    private sealed partial class dx
+    private sealed partial class SessionRowTemplate
     {
         internal object LoadDataTemplate()
         {
@@ -122,7 +122,7 @@ public partial class SessionListPage
             var tagLayout = new FlexLayout();
             tagLayout.SetBinding(BindableLayout.ItemsSourceProperty, "Tags");
             tagLayout.SetValue(VisualElement.StyleProperty, LookupResource("TagFlexLayout"));
-            var tagTemplateLoader = new dy();
+            var tagTemplateLoader = new TagTemplate();
             var tagTemplate = new DataTemplate(tagTemplateLoader.LoadDataTemplate);
             // The tag template loader sees this row's own elements first, innermost first,
             // followed by whatever ancestors this loader was given. This keeps resource lookup

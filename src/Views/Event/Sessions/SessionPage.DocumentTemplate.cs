@@ -11,7 +11,7 @@ namespace EvdeTo.Views.Event.Sessions;
 
 public partial class SessionPage : BaseContentPage
 {
-	private sealed partial class el
+	private sealed partial class DocumentRowTemplate
 	{
 		internal object LoadDataTemplate()
 		{

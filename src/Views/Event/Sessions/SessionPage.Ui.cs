@@ -7,7 +7,7 @@ namespace EvdeTo.Views.Event.Sessions;
 
 public partial class SessionPage : BaseContentPage
 {
-    private sealed partial class el
+    private sealed partial class DocumentRowTemplate
     {
         internal SessionPage root = null!;
     }
@@ -72,7 +72,7 @@ public partial class SessionPage : BaseContentPage
         profileStatusTap.Tapped += ProfileStatusLinkTapped;
         profileStatus.GestureRecognizers.Add(profileStatusTap);
         content.Children.Add(CreateListSection(Strings.Attendees, "Attendees", CreateAttendeeListItemTemplate(), profileStatus));
-        content.Children.Add(CreateListSection(Strings.Documents, "Documents", new DataTemplate(new el { root = this }.LoadDataTemplate)));
+        content.Children.Add(CreateListSection(Strings.Documents, "Documents", new DataTemplate(new DocumentRowTemplate { root = this }.LoadDataTemplate)));
 
         var busyIndicator = new BusyIndicator();
         busyIndicator.SetBinding(BusyIndicator.IsBusyProperty, new Binding("IsBusy"));

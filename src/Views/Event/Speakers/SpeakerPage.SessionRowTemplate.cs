@@ -8,7 +8,7 @@ namespace EvdeTo.Views.Event.Speakers;
 
 public partial class SpeakerPage : BaseContentPage
 {
-		private sealed partial class db
+		private sealed partial class SessionRowTemplate
 		{
 			internal SpeakerPage root = null!;
 

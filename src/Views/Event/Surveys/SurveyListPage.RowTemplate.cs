@@ -6,7 +6,7 @@ namespace EvdeTo.Views.Event.Surveys;
 
 public partial class SurveyListPage : global::EvdeTo.Views.Shared.BaseContentPage
 {
-	private sealed partial class cx
+	private sealed partial class SurveyRowTemplate
 	{
 		internal SurveyListPage root = null!;
 

@@ -64,7 +64,7 @@ public partial class SurveyListPage : global::EvdeTo.Views.Shared.BaseContentPag
         surveyListView.ItemTapped += OnItemTapped;
         surveyListView.SetBinding(ItemsView<Cell>.ItemsSourceProperty, "SelectedSurveyList");
         surveyListView.SetBinding(ListView.RefreshCommandProperty, "RefreshCommand");
-        surveyListView.ItemTemplate = new DataTemplate(new cx { root = this }.LoadDataTemplate);
+        surveyListView.ItemTemplate = new DataTemplate(new SurveyRowTemplate { root = this }.LoadDataTemplate);
         rootGrid.Children.Add(surveyListView);
 
         var tabBar = new Grid
