@@ -77,11 +77,11 @@ public partial class AddSessionNoteViewModel : BaseViewModel
 				});
 				return;
 			}
-			if (Note.Length > 2000)
+			if (Note.Length > CommonHelper.MaxLengthForNotes)
 			{
 				await Task.Run(delegate
 				{
-					ShowErrorMessage(Strings.Note, string.Format(Strings.FieldTooLong, Strings.Notes, 2000));
+					ShowErrorMessage(Strings.Note, string.Format(Strings.FieldTooLong, Strings.Notes, CommonHelper.MaxLengthForNotes));
 				});
 				return;
 			}

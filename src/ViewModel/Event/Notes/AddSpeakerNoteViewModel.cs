@@ -60,9 +60,9 @@ public partial class AddSpeakerNoteViewModel : BaseViewModel
                 return;
             }
 
-            if (Note.Length > 2000)
+            if (Note.Length > CommonHelper.MaxLengthForNotes)
             {
-                ShowErrorMessage(Strings.Note, string.Format(Strings.FieldTooLong, Strings.Notes, 2000));
+                ShowErrorMessage(Strings.Note, string.Format(Strings.FieldTooLong, Strings.Notes, CommonHelper.MaxLengthForNotes));
                 return;
             }
 

@@ -143,9 +143,9 @@ namespace EvdeTo.ViewModel.Event.Notes
 
                 // The limit is counted in UTF-16 characters after trimming: 2000 passes, 2001 is
                 // rejected.
-                if (Note.Length > 2000)
+                if (Note.Length > CommonHelper.MaxLengthForNotes)
                 {
-                    await Task.Run(() => { ShowErrorMessage(Strings.Note, string.Format(Strings.FieldTooLong, Strings.Notes, 2000)); });
+                    await Task.Run(() => { ShowErrorMessage(Strings.Note, string.Format(Strings.FieldTooLong, Strings.Notes, CommonHelper.MaxLengthForNotes)); });
                     return;
                 }
 

@@ -160,12 +160,11 @@ namespace EvdeTo.ViewModel.Event.Notes
 
                 // Checked after trimming, so surrounding whitespace does not count toward the
                 // 2000-character limit.
-                const int maxNoteLength = 2000;
-                if (this.Note.Length > maxNoteLength)
+                if (this.Note.Length > CommonHelper.MaxLengthForNotes)
                 {
                     await Task.Run(() =>
                     {
-                        ShowErrorMessage(Strings.Note, string.Format(Strings.FieldTooLong, Strings.Notes, maxNoteLength));
+                        ShowErrorMessage(Strings.Note, string.Format(Strings.FieldTooLong, Strings.Notes, CommonHelper.MaxLengthForNotes));
                     });
                     return;
                 }
