@@ -172,7 +172,7 @@ namespace EvdeTo.ViewModel.Event.AttendeeList
 
                 // Takes the next page of at most 100 items. For example, with 250 matches the
                 // pages hold 100, 100 and 50.
-                var itemsToLoad = filteredAttendeeList.Skip(_numListItemsLoaded).Take(100).ToList();
+                var itemsToLoad = filteredAttendeeList.Skip(_numListItemsLoaded).Take(CommonHelper.InfiniteScrollingRowsPerPage).ToList();
                 _numListItemsLoaded += itemsToLoad.Count;
 
                 // Sorts within the page and groups it by GroupLabel. A label seen on an earlier

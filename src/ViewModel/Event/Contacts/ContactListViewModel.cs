@@ -156,7 +156,7 @@ public sealed partial class ContactListViewModel : BaseViewModel
             // Skip passes the count already shown and Take asks for that count plus 100, so each
             // page grows: from 0 a page holds up to 100, and after 100 are shown the next holds up
             // to 200.
-            var itemsToAdd = capturedContactResultsList.Skip(_numListItemsLoaded).Take(_numListItemsLoaded + 100).ToList();
+            var itemsToAdd = capturedContactResultsList.Skip(_numListItemsLoaded).Take(_numListItemsLoaded + CommonHelper.InfiniteScrollingRowsPerPage).ToList();
             _numListItemsLoaded += itemsToAdd.Count;
 
             // Only the new page is sorted again inside each group; the groups then go onto the end

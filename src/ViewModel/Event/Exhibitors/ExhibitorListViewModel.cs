@@ -194,7 +194,7 @@ public partial class ExhibitorListViewModel : BaseViewModel
                 return;
 
             // Pages of 100: with 250 matches, calls add items 0–99, 100–199, then 200–249.
-            var listItems = filteredExhibitorList.Skip(_numListItemsLoaded).Take(100).ToList();
+            var listItems = filteredExhibitorList.Skip(_numListItemsLoaded).Take(CommonHelper.InfiniteScrollingRowsPerPage).ToList();
             _numListItemsLoaded += listItems.Count;
 
             FilteredExhibitorList.AddRange(listItems);

@@ -112,7 +112,7 @@ public partial class PhotoListViewModel : BaseViewModel
 
             // Paging starts from the count already shown: with 250 photos, calls add 100, 100,
             // then 50.
-            List<EventPhotoModel> sublist = _eventPhotos.Skip(EventPhotosForDisplay.Count).Take(100).ToList();
+            List<EventPhotoModel> sublist = _eventPhotos.Skip(EventPhotosForDisplay.Count).Take(CommonHelper.InfiniteScrollingRowsPerPage).ToList();
             EventPhotosForDisplay.AddRange(sublist);
         }
         catch (Exception ex)

@@ -552,7 +552,7 @@ public partial class SessionListViewModel : BaseViewModel
             // so paging restarts only after ResetGroupedAllSessionsList sets the count back to
             // zero. For example, with 250 matches the shown count goes 100, 200, 250, and then
             // LoadMore returns early.
-            var dataToShow = sessionSearchResultsList.Take(_numListItemsLoaded + 100).ToList();
+            var dataToShow = sessionSearchResultsList.Take(_numListItemsLoaded + CommonHelper.InfiniteScrollingRowsPerPage).ToList();
             _numListItemsLoaded = dataToShow.Count;
             // The items are sorted again by start, then end, then title before grouping, so the
             // groups come out in date order. Each group key is the formatted day text, so sessions

@@ -244,7 +244,7 @@ public partial class SpeakerListViewModel : BaseViewModel
 
             // Appends the next page of at most 100 items. For example, with 250 matches the calls
             // add 100, 100 and then 50, leaving _numListItemsLoaded at 250.
-            var listItemsToAdd = filteredSpeakerList.Skip(_numListItemsLoaded).Take(100).ToList();
+            var listItemsToAdd = filteredSpeakerList.Skip(_numListItemsLoaded).Take(CommonHelper.InfiniteScrollingRowsPerPage).ToList();
             _numListItemsLoaded += listItemsToAdd.Count;
             FilteredSpeakerList.AddRange(listItemsToAdd);
         }

@@ -143,7 +143,7 @@ public partial class SponsorListViewModel : BaseViewModel
             
             // Takes the next page of at most 100 items from the filtered list, starting after
             // those already shown.
-            var speakersToLoad = filteredSponsorList.Skip(_numListItemsLoaded).Take(100).ToList();
+            var speakersToLoad = filteredSponsorList.Skip(_numListItemsLoaded).Take(CommonHelper.InfiniteScrollingRowsPerPage).ToList();
             _numListItemsLoaded += speakersToLoad.Count;
 
             // Sorting the page again keeps the group order by sponsorship level, so GroupBy meets
