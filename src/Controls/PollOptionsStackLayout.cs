@@ -81,10 +81,10 @@ public class PollOptionsStackLayout : StackLayout
                     Grid view;
                     if (item.IsOtherOption)
                     {
-                        var poogView = new PollOtherOptionGrid(item.IsMultiSelect);
-                        poogView.OtherTextBoxFocusedEvent += OtherTextBoxFocused;
-                        poogView.OtherTextBoxOnTextChangedEvent += OtherTextBoxOnTextChangedEvent;
-                        view = poogView;
+                        var otherOptionGrid = new PollOtherOptionGrid(item.IsMultiSelect);
+                        otherOptionGrid.OtherTextBoxFocusedEvent += OtherTextBoxFocused;
+                        otherOptionGrid.OtherTextBoxOnTextChangedEvent += OtherTextBoxOnTextChangedEvent;
+                        view = otherOptionGrid;
                     }
                     else
                     {

@@ -31,7 +31,7 @@ public class RatingControlHandler : ViewHandler<Controls.RatingControl, LinearLa
     /// Holds the filled state of each star by index from 0 to 4, and is kept in step with the
     /// images by GetStarIcon.
     /// </summary>
-    private readonly Dictionary<int, bool> _startState = new();
+    private readonly Dictionary<int, bool> _starState = new();
     public bool IsReadOnly { get; set; }
 
     private static void MapValue(RatingControlHandler handler, Controls.RatingControl rating)
@@ -86,9 +86,9 @@ public class RatingControlHandler : ViewHandler<Controls.RatingControl, LinearLa
         {
             var starImageView = new ImageView(Context);
             starImageView.SetImageResource(isFilled ? Resource.Drawable.star_select : Resource.Drawable.star);
-            // Every star that is created records its state here, which keeps _startState in line
+            // Every star that is created records its state here, which keeps _starState in line
             // with what is shown.
-            _startState[tag] = isFilled;
+            _starState[tag] = isFilled;
             starImageView.Tag = tag;
             starImageView.Click += OnStarImageViewOnClick;
             return starImageView;
@@ -130,7 +130,7 @@ public class RatingControlHandler : ViewHandler<Controls.RatingControl, LinearLa
             }
             // A star that is already filled means lowering the rating, so the stars after it are
             // cleared; otherwise every star up to it is filled.
-            if (_startState[tag])
+            if (_starState[tag])
             {
                 UnFillStars(tag);
             }
@@ -152,14 +152,14 @@ public class RatingControlHandler : ViewHandler<Controls.RatingControl, LinearLa
             // Only the stars after the tag are cleared; the clicked star itself stays filled.
             for (var i = _noOfStars - 1; i > tag; i--)
             {
-                if (_startState[i])
+                if (_starState[i])
                 {
-                    var newStartImage = GetStarIcon(i, false);
+                    var newStarImage = GetStarIcon(i, false);
                     // A changed star is replaced by a new ImageView at the same index, so the
                     // child order keeps matching the tags.
                     var oldStarImage = PlatformView.GetChildAt(i);
                     oldStarImage?.RemoveFromParent();
-                    PlatformView.AddView(newStartImage, i);
+                    PlatformView.AddView(newStarImage, i);
                 }
             }
         }
@@ -175,12 +175,12 @@ public class RatingControlHandler : ViewHandler<Controls.RatingControl, LinearLa
         {
             for (var i = 0;  i <= tag; i++)
             {
-                if (!_startState[i])
+                if (!_starState[i])
                 {
-                    var newStartImage = GetStarIcon(i, true);
+                    var newStarImage = GetStarIcon(i, true);
                     var oldStarImage = PlatformView.GetChildAt(i);
                     oldStarImage?.RemoveFromParent();
-                    PlatformView.AddView(newStartImage, i);
+                    PlatformView.AddView(newStarImage, i);
                 }
             }
         }

@@ -46,18 +46,18 @@ namespace EvdeTo.Controls.RadioButton
                        var id = 0;
                        foreach (var option in control.ItemsSource)
                        {
-                           string[] textSplit1 = option.Split(["*!*"], StringSplitOptions.None);
+                           string[] optionParts = option.Split(["*!*"], StringSplitOptions.None);
                            string sOption = "";
-                           if (textSplit1.Length > 0) sOption = textSplit1[0];
+                           if (optionParts.Length > 0) sOption = optionParts[0];
                            // Android pulls the button 4 units left, presumably to line it up with
                            // the other field controls.
                            var button = new CustomRadioButton { Id = id++, Caption = sOption, Style = ResourceHelper.Get<Style>("FieldValueRadioButtonStyle"), Margin = DeviceInfo.Platform == DevicePlatform.Android ? new Thickness(-4, 5, 0, 10) : new Thickness(0, 5, 0, 10) };
                            button.CheckedChanged += control.OnCheckedChanged; 
                            control.Items.Add(button);
                            control.Children.Add(button);
-                           if (textSplit1.Length > 1)
+                           if (optionParts.Length > 1)
                            {
-                               string sSubtext = textSplit1[1];
+                               string sSubtext = optionParts[1];
                                if (!string.IsNullOrWhiteSpace(sSubtext))
                                {
                                    // The subtext is indented past the radio circle, by a different

@@ -181,14 +181,14 @@ namespace EvdeTo.ViewModel.Event.AttendeeList
                     itemsToLoad.OrderBy(attendee => attendee.GroupLabel).ThenBy(attendee => attendee.FirstName).ThenBy(attendee => attendee.LastName).GroupBy(attendee => attendee.GroupLabel).Select(attendeeGroup => new AttendeeListItemViewModelGroup(attendeeGroup.Key, attendeeGroup)).ToList() :
                     itemsToLoad.OrderBy(attendee => attendee.GroupLabel).ThenBy(attendee => attendee.LastName).ThenBy(attendee => attendee.FirstName).GroupBy(attendee => attendee.GroupLabel).Select(attendeeGroup => new AttendeeListItemViewModelGroup(attendeeGroup.Key, attendeeGroup)).ToList())
                 {
-                    AttendeeListItemViewModelGroup exsitingGroup = GroupedAttendeeList.FirstOrDefault(eg => eg.Key == groupToLoad.Key);
-                    if (exsitingGroup == null)
+                    AttendeeListItemViewModelGroup existingGroup = GroupedAttendeeList.FirstOrDefault(eg => eg.Key == groupToLoad.Key);
+                    if (existingGroup == null)
                     {
                         GroupedAttendeeList.Add(groupToLoad);
                     }
                     else
                     {
-                        exsitingGroup.AddRange(groupToLoad);
+                        existingGroup.AddRange(groupToLoad);
                     }
                 }
             }

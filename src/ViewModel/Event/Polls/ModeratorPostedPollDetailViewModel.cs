@@ -165,7 +165,7 @@ namespace EvdeTo.ViewModel.Event.Polls
                     // Index is shared with the "other" choice, so that choice gets the next index
                     // after the last item. For example, with three items it gets 3.
                     var index = 0;
-                    var isMutliSelect = QuestionType == QuestionType.MultipleChoice;
+                    var isMultiSelect = QuestionType == QuestionType.MultipleChoice;
                     // Items are only used for the two multiple-choice types. A yes/no poll ignores
                     // them and keeps its two fixed choices.
                     if (data.Items != null && data.Items.Count > 0)
@@ -193,7 +193,7 @@ namespace EvdeTo.ViewModel.Event.Polls
                                     SelectionImageName = isSelected ? CheckedImage : UnCheckedImage,
                                     ListItemText = itemText,
                                     ListItemDescription = itemDescription,
-                                    IsMultiSelect = isMutliSelect,
+                                    IsMultiSelect = isMultiSelect,
                                     Index = index
                                 });
                                 index++;
@@ -207,7 +207,7 @@ namespace EvdeTo.ViewModel.Event.Polls
                     {
                         PollOptions.Add(new PollOptionModel()
                         {
-                            IsMultiSelect = isMutliSelect,
+                            IsMultiSelect = isMultiSelect,
                             SelectionImageName = UnCheckedImage,
                             Index = index,
                             IsOtherOption = true,

@@ -143,19 +143,19 @@ public partial class SponsorListViewModel : BaseViewModel
             
             // Takes the next page of at most 100 items from the filtered list, starting after
             // those already shown.
-            var speakersToLoad = filteredSponsorList.Skip(_numListItemsLoaded).Take(CommonHelper.InfiniteScrollingRowsPerPage).ToList();
-            _numListItemsLoaded += speakersToLoad.Count;
+            var sponsorsToLoad = filteredSponsorList.Skip(_numListItemsLoaded).Take(CommonHelper.InfiniteScrollingRowsPerPage).ToList();
+            _numListItemsLoaded += sponsorsToLoad.Count;
 
             // Sorting the page again keeps the group order by sponsorship level, so GroupBy meets
             // each label in display order.
-            var speakersByGroup = speakersToLoad
+            var sponsorsByGroup = sponsorsToLoad
                                   .OrderBy(s => s.SponsorshipLevelDisplayOrder)
                                   .ThenBy(s => s.DisplayOrder)
                                   .GroupBy(sponsor => sponsor.GroupLabel)
                                   .Select(sponsorGroup => new EventSponsorSummaryViewModelGroup(sponsorGroup.Key, sponsorGroup))
                                   .ToList();
 
-            foreach (var groupToLoad in speakersByGroup)
+            foreach (var groupToLoad in sponsorsByGroup)
             {
                 // A later page can continue a level already on screen; its items are appended to
                 // that group instead of adding a second header with the same key.
