@@ -27,7 +27,7 @@ namespace EvdeTo.Controls.DataFormElements
                     picker.Items.Add(item);
                 // A stored value, or else the default, is preselected only when it exactly matches an
                 // item; otherwise nothing is selected and Value is left as it was.
-                var defaultIndex = FormElement.Items.FindIndex(a => Equals(a, FormElement.Value));
+                var defaultIndex = FormElement.Items.FindIndex(a => a == FormElement.Value);
                 if (defaultIndex < 0)
                     defaultIndex = FormElement.Items.FindIndex(a => a == FormElement.DefaultValue);
                 if (defaultIndex > -1)
