@@ -6,6 +6,7 @@ using Jolly.Eventleaf.Api.Models.Guide;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices;
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -20,6 +21,10 @@ namespace EvdeTo.Helpers
         /// Number of rows requested per page when a list loads more items on scroll.
         /// </summary>
         public const int InfiniteScrollingRowsPerPage = 100;
+        /// <summary>
+        /// The URI that each file in the local folder was fetched from, by file name.
+        /// </summary>
+        private static readonly ConcurrentDictionary<string, string> FetchedFileUris = new();
 
         /// <summary>
         /// Get the filename portion from a full file path.
@@ -93,17 +98,17 @@ namespace EvdeTo.Helpers
             {
                 if (string.IsNullOrEmpty(uri)) return null;
 
-                // If no file name is given, it falls back to the last segment of the URI, which is
-                // also the cache key.
+                // If no file name is given, it falls back to the last segment of the URI, which
+                // names the cached file.
                 if (string.IsNullOrEmpty(fileName))
                     fileName = GetFileNameFromPath(uri);
 
                 if (string.IsNullOrEmpty(fileName)) return null;
 
                 ILocalFolder fileService = DependencyService.Get<ILocalFolder>();
-                // A cached file is matched by name only. A different URI whose file name is
-                // already cached returns the old file without any download.
-                if (fileService.DoesMatchingFileExistInLocalFolder(fileName))
+                // A cached file is used only for the URI it was fetched from, so a different URI
+                // under the same file name is downloaded again.
+                if (FetchedFileUris.TryGetValue(fileName, out string cachedUri) && cachedUri == uri && fileService.DoesMatchingFileExistInLocalFolder(fileName))
                 {
                     return includeFileUriPrefix ? fileService.GetLocalFolderFilePathForFile(fileName) : StripFileUriPrefix(fileService.GetLocalFolderFilePathForFile(fileName));
                 }
@@ -114,6 +119,7 @@ namespace EvdeTo.Helpers
                 // and return null.
                 Stream fileStream = await httpClient.GetStreamAsync(uri).ConfigureAwait(false);
                 string filePath = await fileService.SaveFileInLocalFolder(fileName, fileStream);
+                FetchedFileUris[fileName] = uri;
                 return includeFileUriPrefix ? filePath : StripFileUriPrefix(filePath);
             }
             catch (Exception exception)

@@ -174,6 +174,9 @@ public class PeopleTests(ServerFixture app)
         Assert.Matches("^share: .*file .*pier-brochure.pdf$", AndroidDevice.Shown.Last());
         Tap("Brochure");
         Assert.IsType<ViewPdfPage>(Phone.Page);
+        // Another document under the same file name is downloaded, not taken for the cached brochure.
+        var other = CommonHelper.FetchFileAsync(app.Url + "/guide/v1/files/pier-map.pdf", "pier-brochure.pdf", false).GetAwaiter().GetResult();
+        Assert.Contains("pier-map.pdf", File.ReadAllText(other));
     }
 
     [Fact]
