@@ -5,6 +5,7 @@ using EvdeTo.Helpers;
 using EvdeTo.LocalizedResources;
 using EvdeTo.ViewModel.Event.EventDashboard;
 using EvdeTo.ViewModel.Event.EventInfo;
+using EvdeTo.ViewModel.Event.GamesAndPrizes;
 using EvdeTo.ViewModel.Event.MyRegistration;
 using EvdeTo.ViewModel.Shared;
 using EvdeTo.Views.Event.AttendanceCertificates;
@@ -155,6 +156,31 @@ public class EventPagesTests(ServerFixture app)
         OpenEve();
         P.Act(NavigationService.GoToGamesAndPrizesPage);
         Assert.Matches(@"(?s)Eve Stone\n.*\n15\n.*Eve Stone\n15\n.*Sketchbook\n.*Visit the studios\.\n.*\n4\n", P.Screen());
+        // Asked again twice while the scores load, the page still loads them once.
+        int Loads() => app.Received.Count(r => r.Contains("GetGameScores"));
+        var before = Loads();
+        P.Act(() => { var vm = Vm<GamesAndPrizesViewModel>(); _ = vm.GetData(); _ = vm.GetData(); _ = vm.GetData(); });
+        Assert.Equal(before + 1, Loads());
+    }
+
+    [Fact]
+    public void PostsAndAConversationAskedToLoadAgainWhileTheyLoadLoadOnce()
+    {
+        app.OpenEvent("ann@example.com", "ann-pass");
+        foreach (var (open, command) in new (Action, string)[] { (NavigationService.GoToEventPostListPage, "GetPosts"),
+            (() => NavigationService.GoToConversationDetailPage("sam@example.com"), "GetMessagesForConversation") })
+        {
+            P.Act(open);
+            var before = app.Received.Count(r => r.Contains(command));
+            P.Act(() =>
+            {
+                dynamic vm = P.Page.BindingContext;
+                _ = vm.GetData();
+                _ = vm.GetData();
+                _ = vm.GetData();
+            });
+            Assert.Equal(before + 1, app.Received.Count(r => r.Contains(command)));
+        }
     }
 
     [Fact]

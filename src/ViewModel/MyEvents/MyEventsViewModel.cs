@@ -38,9 +38,9 @@ public partial class MyEventsViewModel : BaseViewModel
     /// </summary>
     public async Task GetData()
     {
+        if (IsBusy) return;
         try
         {
-            if (IsBusy) return;
             IsBusy = true;
 
             var events = await Task.Run(() => EventListHelper.Instance.MyEventList);
@@ -72,9 +72,9 @@ public partial class MyEventsViewModel : BaseViewModel
     /// </summary>
     public async Task GoToSelectedItem(MyEventListItemViewModel item)
     {
+        if (IsBusy) return;
         try
         {
-            if (IsBusy) return;
             IsBusy = true;
 
             if (!await Task.Run(() => SelectedEventHelper.Instance.Load(item.EventId)) || !SelectedEventHelper.Instance.EventInfo.IsGuideAppEnabled)

@@ -86,13 +86,12 @@ namespace EvdeTo.ViewModel.Event.AttendeeList
             // callers. The filtering and sorting run in Task.Run so the UI is not blocked.
             await MainThread.InvokeOnMainThreadAsync(async () =>
             {
+                if (IsBusy)
+                {
+                    return;
+                }
                 try
                 {
-                    if (IsBusy)
-                    {
-                        return;
-                    }
-
                     IsBusy = true;
 
                     await Task.Run(() =>

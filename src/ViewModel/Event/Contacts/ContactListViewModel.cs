@@ -30,11 +30,11 @@ public sealed partial class ContactListViewModel : BaseViewModel
         //must be in MainThread for event handlers
         await MainThread.InvokeOnMainThreadAsync(async () =>
         {
+            // A second call made while one is running returns at once; Refresh also checks
+            // this before it calls here.
+            if (IsBusy) return;
             try
             {
-                // A second call made while one is running returns at once; Refresh also checks
-                // this before it calls here.
-                if (IsBusy) return;
                 IsBusy = true;
                 MustLogInMessage = string.Empty;
                 // A signed-out user gets only the message, and IsLoaded stays as it was.

@@ -56,11 +56,11 @@ public partial class ExhibitorListViewModel : BaseViewModel
         await MainThread.InvokeOnMainThreadAsync(
             async () =>
             {
+                // A second call while one is running is dropped, not queued.
+                if (IsBusy)
+                    return;
                 try
                 {
-                    // A second call while one is running is dropped, not queued.
-                    if (IsBusy)
-                        return;
                     IsBusy = true;
 
                     await Task.Run(() =>

@@ -162,9 +162,9 @@ public partial class GamesAndPrizesViewModel : BaseViewModel
         await MainThread.InvokeOnMainThreadAsync(
             async () =>
             {
+                if (this.IsBusy) return;
                 try
                 {
-                    if (this.IsBusy) return;
                     this.IsBusy = true;
                     if (!SettingsHelper.Instance.IsUserSignedIn())
                     {

@@ -154,11 +154,10 @@ public partial class ConversationDetailViewModel : BaseViewModel
 
     public async Task GetData()
     {
+        if (IsBusy)
+            return;
         try
         {
-            if (IsBusy)
-                return;
-
             IsBusy = true;
             // The timer is stopped during a fetch and restarted in the finally block. So the next
             // poll comes ten seconds after this one ends, and ticks never overlap.

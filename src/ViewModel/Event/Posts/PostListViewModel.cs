@@ -190,11 +190,11 @@ public partial class PostListViewModel : BaseViewModel
 
     public async Task GetData(bool reloadList = false, bool showRefreshIndicator = false)
     {
+        //don't run multiple times
+        if (IsBusy)
+            return;
         try
         {
-            //don't run multiple times
-            if (IsBusy)
-                return;
             IsBusy = true;
 
             if (showRefreshIndicator)

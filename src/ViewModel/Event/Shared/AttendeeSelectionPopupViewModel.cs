@@ -73,11 +73,11 @@ public partial class AttendeeSelectionPopupViewModel : BaseViewModel
     {
         await MainThread.InvokeOnMainThreadAsync(async () =>
         {
+            // Shared with Refresh, so a refresh started during a load returns at once instead
+            // of running a second reload.
+            if (IsBusy) { return; }
             try
             {
-                // Shared with Refresh, so a refresh started during a load returns at once instead
-                // of running a second reload.
-                if (IsBusy) { return; }
                 IsBusy = true;
 
                 // Sorting runs off the UI thread; the property change it raises for the count

@@ -114,13 +114,12 @@ public partial class SpeakerListViewModel : BaseViewModel
     {
         await MainThread.InvokeOnMainThreadAsync(async () =>
         {
+            if (IsBusy)
+            {
+                return;
+            }
             try
             {
-                if (IsBusy)
-                {
-                    return;
-                }
-
                 IsBusy = true;
 
                 await Task.Run(() =>

@@ -97,10 +97,9 @@ public partial class SponsorListViewModel : BaseViewModel
         // where the UI binds to them; only the sorting runs on a worker thread.
         await MainThread.InvokeOnMainThreadAsync(async () =>
         {
+            if (IsBusy) return;
             try
             {
-                if (IsBusy) return;
-
                 IsBusy = true;
 
                 await Task.Run(() =>
