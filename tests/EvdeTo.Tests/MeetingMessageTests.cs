@@ -120,10 +120,12 @@ public class MeetingMessageTests(ServerFixture app)
         OpenMeetings();
         Tap("Buoy sync");
         Phone.Type(N("entry", "Location"), "Room D2");
+        // Picking the same start time again keeps the end time.
+        Phone.Type(N("time: 10:00"), "10:00");
         Tap("SAVE MEETING");
         Phone.Answer("No");
         Shows(p => p is MeetingListPage);
-        Assert.Equal("Room D2", Meeting("Buoy sync")!.Location);
+        Assert.Equal(("Room D2", new TimeSpan(10, 30, 0)), (Meeting("Buoy sync")!.Location, Meeting("Buoy sync")!.EndDate.TimeOfDay));
         Assert.Equal(before, Mails());
 
         Tap("Buoy sync");

@@ -145,8 +145,9 @@ public partial class AddMeetingPage : BaseContentPage
         try
         {
             // Same guard as the date handler: the start-time control can report a property change
-            // during InitializeComponent, before the view model is set.
-            if (_viewModel == null)
+            // during InitializeComponent, before the view model is set. Only a change of Time
+            // moves the end time.
+            if (_viewModel == null || args.PropertyName != TimePicker.TimeProperty.PropertyName)
             {
                 return;
             }

@@ -174,13 +174,14 @@ public partial class UpdateMeetingPage : BaseContentPage
     }
 
     /// <summary>
-    /// Raised for every property change on the start-time picker, not only for Time.
+    /// Raised for every property change on the start-time picker; only a change of Time moves
+    /// the end time.
     /// </summary>
     private void OnStartTimeChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs args)
     {
         try
         {
-            if (_viewModel == null) return;
+            if (_viewModel == null || args.PropertyName != TimePicker.TimeProperty.PropertyName) return;
 
             _viewModel.AdjustEndTimeForNewStartDateTime();
         }
