@@ -11,17 +11,18 @@ public partial class SessionPage : BaseContentPage
     /// Builds the row template for the attendee list: photo in an auto-width column, and the name,
     /// organization and title stacked in the column that takes the remaining width.
     /// </summary>
-    private static DataTemplate CreateAttendeeItemTemplate()
+    private DataTemplate CreateAttendeeItemTemplate()
     {
         // The factory runs once per realized row, so each row gets its own controls and
         // recognizer.
         return new DataTemplate(() =>
         {
             var tap = new TapGestureRecognizer();
-            // The parameter is the row's whole item rather than one field, so a command bound
-            // later receives the tapped attendee itself.
+            // The parameter is the row's whole item rather than one field, so the tap handler
+            // receives the tapped attendee itself.
             tap.SetBinding(TapGestureRecognizer.CommandParameterProperty,
                 static (AttendeeListItemViewModel item) => item);
+            tap.Tapped += AttendeeListItem_OnTapped;
 
             var photo = new Image();
             photo.SetBinding(Image.SourceProperty,

@@ -5,7 +5,7 @@ namespace EvdeTo.Views.Event.Sessions;
 
 public partial class SessionPage : BaseContentPage
 {
-    static DataTemplate CreateSponsorItemTemplate()
+    DataTemplate CreateSponsorItemTemplate()
     {
         // The factory runs once per displayed item, so each sponsor gets its own views and
         // gesture.
@@ -30,8 +30,9 @@ public partial class SessionPage : BaseContentPage
 
             var tapGesture = new TapGestureRecognizer();
             // Binding to "." hands the whole sponsor item, not one of its properties, to the tap
-            // command as its parameter.
+            // handler as its parameter.
             tapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
+            tapGesture.Tapped += SponsorListItem_OnTapped;
             sponsorLayout.GestureRecognizers.Add(tapGesture);
 
             return sponsorLayout;
