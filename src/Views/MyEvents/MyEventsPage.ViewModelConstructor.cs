@@ -11,5 +11,7 @@ public partial class MyEventsPage : BaseContentPage
 	{
 		// Builds the XAML tree whose bindings read User, Events and FetchCommand.
 		InitializeComponent();
+		_viewModel = viewModel;
+		_viewModel.ShowErrorMessageEvent += OnShowErrorMessage;
 	}
 }
